@@ -1,0 +1,43 @@
+using Shared.Extension;
+using System;
+
+namespace FolderExplorer.Model
+{
+    /// <summary>
+    /// Bit values copy the System.IO.FileAttributes numbers, so a mask can be tested directly
+    /// against a file's attributes.
+    /// </summary>
+    [EnumExtension(Name = "{OptionSearchFile}", DisplayName = "{OptionSearchFileDisplayname}")]
+    [Flags]
+    public enum SearchFileType
+    {
+        /// <summary>
+        /// Members are listed out of bit order; only the numeric values matter, not the order of
+        /// declaration.
+        /// </summary>
+        [EnumExtension(Name = "{OptionHiddenFolder}", DisplayName = "{OptionHiddenFolderDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        Hidden = 1 << 1,
+        [EnumExtension(Name = "{OptionSystemFolder}", DisplayName = "{OptionSystemFolderDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        System = 1 << 2,
+        [EnumExtension(Name = "{OptionArchiveFolder}", DisplayName = "{OptionArchiveFolderDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        Archive = 1 << 5,
+        [EnumExtension(Name = "{OptionReadOnlyFolder}", DisplayName = "{OptionReadOnlyFolderDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        ReadOnly = 1 << 0,
+        [EnumExtension(Name = "{OptionAttributeFolder}", DisplayName = "{OptionAttributeFolderDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        Normal = 1 << 7,
+        [EnumExtension(Name = "{OptionEncryptionFolder}", DisplayName = "{OptionEncryptionFolderDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        Encrypted = 1 << 14,
+        [EnumExtension(Name = "{OptionCompressedFile}", DisplayName = "{OptionCompressedFileDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        Compressed = 1 << 11,
+        [EnumExtension(Name = "{OptionOfflineFolder}", DisplayName = "{OptionOfflineFolderDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        Offline = 1 << 12,
+        [EnumExtension(Name = "{OptionNoIndexFolder}", DisplayName = "{OptionNoIndexFolderDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        NotContentIndexed = 1 << 13,
+        [EnumExtension(Name = "{OptionOneDriveLocalFolder}", DisplayName = "{OptionOneDriveLocalFolderDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        Pinned = 1 << 19,
+        [EnumExtension(Name = "{OptionOneDriveOfflineFolder}", DisplayName = "{OptionOneDriveOfflineFolderDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        Unpinned = 1 << 20,
+        [EnumExtension(Name = "{OptionRecallOnDataAccess}", DisplayName = "{OptionRecallOnDataAccessDisplayName}", Control = typeof(System.Windows.Controls.CheckBox))]
+        RecallOnDataAccess = 1 << 22
+    }
+}

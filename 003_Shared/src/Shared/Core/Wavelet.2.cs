@@ -1,0 +1,94 @@
+using System;
+using System.Linq;
+
+namespace Shared.Core
+{
+    public class Wavelet
+    {
+
+        /// <summary>
+        /// Returns the approximation coefficients followed by the detail coefficients. [2,4,6,8]
+        /// gives [2,7,0,2]. Odd lengths throw, and an empty input gives an empty result.
+        /// </summary>
+        public static int[] ForwardLiftingWaveletTransform(int[] data)
+        {
+            if (data.Length % 2 != 0)
+                throw new ArgumentException("Length of input data must be even.");
+
+            int halfLength = data.Length / 2;
+            int[] even = new int[halfLength];
+            int[] odd = new int[halfLength];
+
+            // 将数据拆分为偶数和奇数部分
+            for (int i = 0; i < halfLength; i++)
+            {
+                even[i] = data[2 * i];
+                odd[i] = data[2 * i + 1];
+            }
+
+            // 1st step: 计算细节系数
+            for (int i = 0; i < halfLength; i++)
+            {
+                int left = even[i];
+                // The edge pair reuses its own even value as the right neighbour.
+                int right = (i + 1 < halfLength) ? even[i + 1] : even[i];
+                odd[i] = odd[i] - (left + right) / 2;
+            }
+
+            // 2nd step: 计算近似系数
+            for (int i = 0; i < halfLength; i++)
+            {
+                int left = i - 1 >= 0 ? odd[i - 1] : odd[0];
+                int right = i < halfLength ? odd[i] : odd[halfLength - 1];
+                // The rounding term +2 must match the inverse exactly for a lossless round trip.
+                // The left neighbour clamps to odd[0].
+                even[i] = even[i] + (left + right + 2) / 4;
+            }
+
+            // 合并并返回变换后的系数
+            return even.Concat(odd).ToArray();
+        }
+
+        /// <summary>
+        /// This reverses the steps in the opposite order. [2,7,0,2] returns to [2,4,6,8].
+        /// </summary>
+        public static int[] InverseLiftingWaveletTransform(int[] transformed)
+        {
+            if (transformed.Length % 2 != 0)
+                throw new ArgumentException("Length of transformed data must be even.");
+
+            int halfLength = transformed.Length / 2;
+            int[] even = transformed.Take(halfLength).ToArray();
+            int[] odd = transformed.Skip(halfLength).Take(halfLength).ToArray();
+
+            // 1st step: 恢复近似系数
+            for (int i = 0; i < halfLength; i++)
+            {
+                int left = i - 1 >= 0 ? odd[i - 1] : odd[0];
+                int right = i < halfLength ? odd[i] : odd[halfLength - 1];
+                // This must use the same details the forward update saw, so it runs before the
+                // details are restored.
+                even[i] = even[i] - (left + right + 2) / 4;
+            }
+
+            // 2nd step: 恢复细节系数
+            for (int i = 0; i < halfLength; i++)
+            {
+                int left = even[i];
+                int right = (i + 1 < halfLength) ? even[i + 1] : even[i];
+                // This adds back the same truncated neighbour mean the forward pass subtracted.
+                odd[i] = odd[i] + (left + right) / 2;
+            }
+
+            // 合并恢复的数据
+            int[] reconstructed = new int[transformed.Length];
+            for (int i = 0; i < halfLength; i++)
+            {
+                reconstructed[2 * i] = even[i];
+                reconstructed[2 * i + 1] = odd[i];
+            }
+
+            return reconstructed;
+        }
+    }
+}

@@ -1,0 +1,550 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+
+namespace Shared.Data
+{
+    public class TableSchema
+    {
+        public TableSchema()
+        {
+            this.Columns = new List<ColumnSchema>();
+        }
+        public TableAttribute Table
+        {
+            get;
+            set;
+        }
+
+        public DatabaseAttribute Database
+        {
+            get;
+            set;
+        }
+
+        public List<ColumnSchema> Columns
+        {
+            get;
+            set;
+        }
+    }
+
+    public class ColumnSchema
+    {
+        public ColumnAttribute Column
+        {
+            get;
+            set;
+        }
+
+        public IndexAttribute Index { get; set; }
+
+        public DescriptionAttribute Description
+        {
+            get;
+            set;
+        }
+
+        public PropertyInfo Property
+        {
+            get;
+            set;
+        }
+    }
+
+    public static class SqlHelper
+    {
+        static SortedList<string, TableSchema> schemas = new SortedList<string, TableSchema>();
+        static SortedList<string, ColumnSchema> primaries = new SortedList<string, ColumnSchema>();
+
+        public static TableSchema GetSchema(Type type)
+        {
+            TableSchema _schema;
+            MemberInfo[] mis = null;
+            var r = schemas.TryGetValue(type.FullName, out _schema);
+            if (r)
+            {
+                return _schema;
+            }
+            _schema = new TableSchema();
+            mis = type.GetMembers(
+                BindingFlags.Public |
+                BindingFlags.NonPublic |
+                BindingFlags.Instance);
+            foreach (var c in type.GetCustomAttributes())
+            {
+                if (c is TableAttribute)
+                {
+                    _schema.Table = c as TableAttribute;
+                }
+                if (c is DatabaseAttribute)
+                {
+                    _schema.Database = c as DatabaseAttribute;
+                }
+            }
+            
+            // get types
+            foreach (MemberInfo m in mis.Where(f => f.MemberType == MemberTypes.Property))
+            {
+                ColumnAttribute att = (type.GetProperty(m.Name)).GetCustomAttribute(typeof(ColumnAttribute)) as ColumnAttribute;
+                DescriptionAttribute des = type.GetProperty(m.Name).GetCustomAttribute(typeof(DescriptionAttribute)) as DescriptionAttribute;
+                IndexAttribute idx = type.GetProperty(m.Name).GetCustomAttribute(typeof(IndexAttribute)) as IndexAttribute;
+                if (att!=null || des!=null || idx!=null)
+                {
+                    _schema.Columns.Add(
+                    new ColumnSchema()
+                    {
+                        Column = att,
+                        Index = idx,
+                        Description = des,
+                        Property = type.GetProperty(m.Name)
+                    }
+                  );
+                }
+                
+
+            }
+            schemas.Add(type.FullName, _schema);
+            return _schema;
+        }
+
+        public static ColumnSchema GetPrimaryKey(Type type)
+        {
+            ColumnSchema col = null;
+            var r = primaries.TryGetValue(type.FullName, out col);
+            if (r)
+            {
+                return col;
+            }
+
+            foreach (var c in GetSchema(type).Columns)
+            {
+                if (c?.Column != null && c.Column.IsPrimaryKey)
+                {
+                    primaries.Add(type.FullName, c);
+                    return c;
+                }
+            }
+            return null;
+        }
+
+        public static string BuildCreateTableQuery(Type type, Shared.Data.DbType db, string tablename = null)
+        {
+            StringBuilder _stb = new StringBuilder();
+            TableSchema schema = SqlHelper.GetSchema(type);
+            
+            bool IsFirstKey =true;
+            _stb.Append(string.Format("CREATE TABLE {0} (", schema.Table.Name));
+            foreach (ColumnSchema col in schema.Columns)
+            {
+                if (col?.Column != null)
+                {
+                    if (!IsFirstKey)
+                    {
+                        _stb.Append(",");
+                    }
+                    else
+                    {
+                        IsFirstKey =false;
+                    }
+                    if (col.Column.IsPrimaryKey)
+                    {
+                        _stb.Append(string.Format("{0} {1} PRIMARY KEY", col.Column.Name, col.Column.Schema(db)));
+                        if (col.Column.DataType == typeof(int))
+                        {
+                            _stb.Append(" AUTOINCREMENT");
+                        }
+
+                    }
+                    else
+                    {
+                        _stb.Append(string.Format("{0} {1} ", col.Column.Name, col.Column.Schema(db)));
+                    }
+                    if (!col.Column.IsPrimaryKey)
+                    {
+                        if (col.Column.CanBeNull)
+                        {
+                            _stb.Append(" NULL");
+                        }
+                        else
+                        {
+                            _stb.Append(" NOT NULL");
+                        }
+                    }
+                    
+                }
+            }
+            _stb.Append(")");
+            return _stb.ToString();
+        }
+
+        public static string BuildDropTableQuery(Type type)
+        {
+            StringBuilder _stb = new StringBuilder();
+            TableSchema schema = SqlHelper.GetSchema(type);
+
+            _stb.Append(string.Format("DROP TABLE {0} ", schema.Table.Name));
+            return _stb.ToString();
+        }
+
+        public static string BuildCreateIndexQuery(Type type)
+        {
+            StringBuilder _stb = new StringBuilder();
+            TableSchema schema = SqlHelper.GetSchema(type);
+            
+            foreach (ColumnSchema col in schema.Columns)
+            {
+                if (col?.Index != null)
+                {
+                    _stb.Append($"CREATE INDEX {schema.Table.Name}_{col.Index.Name} ON {schema.Table.Name}({col.Column.Name});");
+                }
+            }
+            return _stb.ToString();
+
+        }
+        public static string BuildInsertQuery(Type type, bool IsBracketOnly, object obj = null)
+        {
+            StringBuilder _stb = new StringBuilder();
+            TableSchema schema = SqlHelper.GetSchema(type);
+
+            _stb.Append($"INSERT INTO {schema.Table.Name} ");
+            bool IsFirstKey;
+            if (!IsBracketOnly)
+            {
+                IsFirstKey = true;
+                _stb.Append("(");
+                foreach (ColumnSchema col in schema.Columns)
+                {
+                    if (col?.Column != null && !col.Column.IsPrimaryKey)
+                    {
+                        if (!IsFirstKey)
+                        {
+                            _stb.Append(",");
+                        }
+                        else
+                        {
+                            IsFirstKey = false;
+                        }
+                        _stb.Append($"{col.Column.Name}");
+                    }
+                }
+                _stb.Append(")");
+            }
+            
+
+            if (obj == null)
+            {
+                IsFirstKey = true;
+                _stb.Append(" VALUES (");
+                foreach (ColumnSchema col in schema.Columns)
+                {
+                    if (col?.Column != null && !col.Column.IsPrimaryKey)
+                    {
+                        Type t = col.Column.DataType;
+
+                        if (!IsFirstKey)
+                        {
+                            _stb.Append(",");
+                        }
+                        else
+                        {
+                            IsFirstKey = false;
+                        }
+                        _stb.Append($"@{col.Property.Name}");
+
+                    }
+                }
+                _stb.Append(");");
+
+                
+            }
+            else
+            {
+                
+                IsFirstKey = true ;
+                _stb.Append(" VALUES (");
+                foreach (ColumnSchema col in schema.Columns)
+                {
+                    if (col?.Column != null && !col.Column.IsPrimaryKey)
+                    {
+                        Type t = col.Column.DataType;
+                        if (!IsFirstKey)
+                        {
+                            _stb.Append(",");
+                        }
+                        else
+                        {
+                            IsFirstKey = false;
+                        }
+                        if (t == typeof(int) || t == typeof(long) || t== typeof(bool))
+                        {
+                            _stb.Append($"{col?.Property.GetValue(obj)}");
+                        }
+                        else
+                        {
+                            _stb.Append($"'{col?.Property.GetValue(obj)?.ToString().Replace("'", "''")}'");
+                        }
+
+                    }
+                }
+                _stb.Append(")");
+            }
+
+
+                
+
+            return _stb.ToString();
+        }
+        public static string BuildUpdateQuery(Type type, bool IsBracketOnly, bool IsAttachPrimaryCondition, object obj = null)
+        {
+            StringBuilder _stb = new StringBuilder();
+            TableSchema schema = SqlHelper.GetSchema(type);
+            ColumnSchema cc = null;
+            bool IsFirstKey = true;
+            _stb.Append(@$"UPDATE {schema.Table.Name} SET ");
+            foreach (ColumnSchema col in schema.Columns)
+            {
+                if (col?.Column != null && col.Column.IsPrimaryKey)
+                {
+                    cc = col;
+                    break;
+                }
+            }
+            
+            foreach (ColumnSchema col in schema.Columns)
+            {
+                if (col?.Column != null)
+                {
+                    if (col.Column.IsPrimaryKey)
+                    {
+                        cc = col;
+                    }
+                    else
+                    {
+                        Type t = col.Column.DataType;
+                        if (!IsFirstKey)
+                        {
+                            _stb.Append(",");
+                        }
+                        else
+                        {
+                            IsFirstKey = false;
+                        }
+                        if (IsBracketOnly)
+                        {
+                            _stb.Append($"{col.Column.Name} = @{col.Column.Name} ");
+                        }
+                        else
+                        {
+                            if (obj != null)
+                            {
+                                if (t == typeof(int) || t == typeof(long) || t == typeof(bool))
+                                {
+                                    _stb.Append($"{col.Column.Name} = {col?.Property.GetValue(obj)}");
+                                }
+                                else
+                                {
+                                    _stb.Append($"{col.Column.Name} = '{col?.Property.GetValue(obj)?.ToString().Replace("'", "''")}'");
+                                }
+                            }
+                        }
+
+                    }
+                }
+            }
+            if (obj != null)
+            {
+                if (cc != null)
+                {
+                    _stb.Append(@$" WHERE {cc.Column.Name} = @{cc.Property.Name}");
+                }
+            }
+            else
+            {
+                if (IsAttachPrimaryCondition && cc != null)
+                {
+                    _stb.Append(@$" WHERE {cc.Column.Name}");
+                }
+
+            }
+
+            return _stb.ToString();
+        }
+
+        public static string BuildSelectQuery(Type type, bool IsBracket, bool IsAttachPrimaryCondition, object obj = null)
+        {
+            StringBuilder _stb = new StringBuilder();
+            TableSchema schema = SqlHelper.GetSchema(type);
+            ColumnSchema cc = null;
+
+            bool IsFirstKey = true;
+            _stb.Append(@$"SELECT ");
+
+            if (IsBracket)
+            {
+                foreach (var col in schema.Columns)
+                {
+                    if (col?.Column != null)
+                    {
+                        if (!IsFirstKey)
+                        {
+                            _stb.Append(",");
+                        }
+                        else
+                        {
+                            IsFirstKey = false;
+                        }
+                        _stb.Append($"{col.Column.Name}");
+                        if (col.Column.IsPrimaryKey)
+                        {
+                            cc = col;
+                        }
+                    }
+                }
+            }
+            else
+            {
+                foreach (ColumnSchema col in schema.Columns)
+                {
+                    if (col?.Column != null && col.Column.IsPrimaryKey)
+                    {
+                        cc = col;
+                        break;
+                    }
+                }
+                _stb.Append(" * ");
+            }
+
+            _stb.Append($@" FROM {schema.Table.Name}");
+
+            if (obj != null)
+            {
+                if (cc != null)
+                {
+                    _stb.Append(@$" WHERE {cc.Column.Name} = @{cc.Property.Name}");
+                }
+            }
+            else
+            {
+                if (IsAttachPrimaryCondition && cc != null)
+                {
+                    _stb.Append(@$" WHERE {cc.Column.Name}");
+                }
+
+            }
+
+
+            return _stb.ToString();
+        }
+        public static string BuildMaxPrimaryQuery(Type type, bool IsAttachPrimaryCondition)
+        {
+            TableSchema schema = SqlHelper.GetSchema(type);
+            ColumnSchema cc = null;
+
+            foreach (var col in schema.Columns)
+            {
+                if (col?.Column != null)
+                {
+                    Type t = col.Column.DataType;
+                    if (col.Column.IsPrimaryKey)
+                    {
+                        cc = col;
+                    }
+                }
+            }
+
+
+            if(IsAttachPrimaryCondition)
+            {
+                return $@"SELECT MAX({cc.Column.Name}) FROM {schema.Table.Name} WHERE {cc.Column.Name}";
+            }
+            else
+            {
+                return $"SELECT MAX({cc.Column.Name}) FROM {schema.Table.Name}";
+            }
+            
+            
+        }
+
+        public static string BuildMinPrimaryQuery(Type type, bool IsAttachPrimaryCondition)
+        {
+            TableSchema schema = SqlHelper.GetSchema(type);
+            ColumnSchema cc = null;
+
+            foreach (var col in schema.Columns)
+            {
+                if (col?.Column != null)
+                {
+                    if (col.Column.IsPrimaryKey)
+                    {
+                        cc = col;
+                    }
+                }
+            }
+
+
+            if (IsAttachPrimaryCondition)
+            {
+                return $@"SELECT MIN({cc.Column.Name}) FROM {schema.Table.Name} WHERE {cc.Column.Name}";
+            }
+            else
+            {
+                return $"SELECT MIN({cc.Column.Name}) FROM {schema.Table.Name}";
+            }
+
+
+        }
+        public static string BuildCountPrimaryQuery(Type type)
+        {
+            TableSchema schema = SqlHelper.GetSchema(type);
+            
+
+            return $"SELECT COUNT(*) FROM {schema.Table.Name}";
+            
+
+        }
+
+        public static string BuildDeleteQuery(Type type, bool IsAttachPrimaryCondition, object obj = null)
+        {
+            StringBuilder _stb = new StringBuilder();
+            TableSchema schema = SqlHelper.GetSchema(type);
+            ColumnSchema cc = null;
+
+            foreach (ColumnSchema col in schema.Columns)
+            {
+                if (col?.Column != null)
+                {
+                    if (col.Column.IsPrimaryKey)
+                    {
+                        cc = col;
+                    }
+                }
+            }
+
+            
+            _stb.Append($"DELETE FROM {schema.Table.Name}");
+
+            if (obj != null)
+            {
+                if (cc != null)
+                {
+                    _stb.Append(@$" WHERE {cc.Column.Name} = @{cc.Property.Name}");
+                }
+            }
+            else
+            {
+                if (IsAttachPrimaryCondition && cc != null)
+                {
+                    _stb.Append(@$" WHERE {cc.Column.Name}");
+                }
+
+            }
+
+
+            return _stb.ToString();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Shared.Data
+{
+    public enum SourceType { NA, Table, View, StoredProcedure, Function }
+
+    
+    
+}

@@ -1,0 +1,40 @@
+using System;
+
+namespace Shared.Data
+{
+    public class VolatilObject
+    {
+        DateTime dateTimeLast = DateTime.Now;
+        long periodToExpirer;
+        object _value;
+        public VolatilObject(int millisec)
+        {
+            this.periodToExpirer = millisec;
+        }
+
+        public object Value {
+            get
+            {
+                return _value;
+            }
+            set
+            {
+                _value = value;
+                dateTimeLast = DateTime.Now;
+            }
+        }
+
+        public bool IsExpired
+        {
+            get
+            {
+                if(DateTime.Now.Subtract(dateTimeLast).TotalMilliseconds > this.periodToExpirer)
+                {
+                    return true;
+                }
+                return false;
+            }
+        }
+        
+    }
+}

@@ -38,6 +38,7 @@ namespace Shared.Data
         {
             
             DateTime dt = value.Value;
+            parameter.Value = dt;
         }
 
         bool TryGetDateTime(object value, out DateTime dateTimeValue)

@@ -205,7 +205,7 @@ namespace Shared.Data
             return _stb.ToString();
 
         }
-        public static string BuildInsertQuery(Type type, bool IsBracketOnly, object obj = null)
+        public static string BuildInsertQuery(Type type, bool IsBracketOnly = false, object obj = null)
         {
             StringBuilder _stb = new StringBuilder();
             TableSchema schema = SqlHelper.GetSchema(type);
@@ -374,7 +374,7 @@ namespace Shared.Data
             return _stb.ToString();
         }
 
-        public static string BuildSelectQuery(Type type, bool IsBracket, bool IsAttachPrimaryCondition, object obj = null)
+        public static string BuildSelectQuery(Type type, bool IsBracket = false, bool isSimpleFilter = false, object obj = null)
         {
             StringBuilder _stb = new StringBuilder();
             TableSchema schema = SqlHelper.GetSchema(type);
@@ -429,7 +429,7 @@ namespace Shared.Data
             }
             else
             {
-                if (IsAttachPrimaryCondition && cc != null)
+                if (isSimpleFilter && cc != null)
                 {
                     _stb.Append(@$" WHERE {cc.Column.Name}");
                 }
@@ -507,7 +507,7 @@ namespace Shared.Data
 
         }
 
-        public static string BuildDeleteQuery(Type type, bool IsAttachPrimaryCondition, object obj = null)
+        public static string BuildDeleteQuery(Type type, bool IsAttachPrimaryCondition = false, object obj = null)
         {
             StringBuilder _stb = new StringBuilder();
             TableSchema schema = SqlHelper.GetSchema(type);

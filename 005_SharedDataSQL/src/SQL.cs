@@ -93,7 +93,7 @@ namespace Shared.Data.SQL
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void CreateTable(Type type)
         {
-            string CreateTableQuery = SqlHelper.BuildCreateTableQuery(type);
+            string CreateTableQuery = SqlHelper.BuildCreateTableQuery(type, Shared.Data.DbType.SQL);
             string CreateIndexQuery = SqlHelper.BuildCreateIndexQuery(type);
             using (var c = new SqlCommand(CreateTableQuery, _SqlConnection ))
             {
@@ -204,7 +204,7 @@ namespace Shared.Data.SQL
         {
             lock (lockUpdate)
             { 
-                var query = SqlHelper.BuildUpdateQuery(obj.GetType(),true, true);
+                var query = SqlHelper.BuildUpdateQuery(obj.GetType(),true, true, obj);
                 _SqlConnection.Execute(query, obj, transaction);
             }
         }
@@ -227,7 +227,7 @@ namespace Shared.Data.SQL
             lock (lockSelectStr)
             { 
                 var query = SqlHelper.BuildSelectQuery(typeof(tc), false, false, obj);
-                return _SqlConnection.Query<tc>(query);
+                return _SqlConnection.Query<tc>(query, obj);
             }
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]

@@ -82,7 +82,7 @@ namespace Shared.Data.SQLite
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void CreateTable(Type type)
         {
-            var createTableQuery = SqlHelper.BuildCreateTableQuery(type);
+            var createTableQuery = SqlHelper.BuildCreateTableQuery(type, Shared.Data.DbType.SQLite);
             var createIndexQuery = SqlHelper.BuildCreateIndexQuery(type);
 
             using (var createTableCommand = new SqliteCommand(createTableQuery, _sqliteConnection))
@@ -189,7 +189,7 @@ namespace Shared.Data.SQLite
         {
             lock (lockUpdate)
             {
-                string query = SqlHelper.BuildUpdateQuery(obj.GetType(), true, true);
+                string query = SqlHelper.BuildUpdateQuery(obj.GetType(), true, true, obj);
                 _sqliteConnection.Execute(query, obj, transaction);
             }
         }
@@ -217,7 +217,7 @@ namespace Shared.Data.SQLite
             {
                 string query = SqlHelper.BuildSelectQuery(typeof(tc), false, isSimpleFilter: false, obj);
 
-                var items = _sqliteConnection.Query<tc>(query);
+                var items = _sqliteConnection.Query<tc>(query, obj);
                 return items;
             }
         }

@@ -128,8 +128,8 @@ namespace System.Extension
 
             using (MemoryStream ms = new MemoryStream())
             {
-                items.ConvertToCSV<T>(hasHeader, ms);
-                using (StreamReader sr = new StreamReader(ms, Encoding.UTF8))
+                items.ConvertToCSV<T>(hasHeader, ms, encoding);
+                using (StreamReader sr = new StreamReader(ms, encoding))
                 {
                     ms.Position = 0;
                     var data = sr.ReadToEnd();
@@ -193,7 +193,7 @@ namespace System.Extension
                 var linePiece = line.Replace("\"", "").Split(',');
                 foreach (var item in linePiece)
                 {
-                    headerIndex.Add(columnIndex++, item);
+                    headerColumns.Add(item);
                 }
                 rowIndex++;
 

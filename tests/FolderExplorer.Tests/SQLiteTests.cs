@@ -1,0 +1,59 @@
+using Shared.Data;
+using Shared.Data.SQLite;
+using Xunit;
+
+namespace FolderExplorer.Tests;
+
+[Table(Name = "Person")]
+public class Person
+{
+    [Column(Name = "ID", DataType = typeof(int), IsPrimaryKey = true)]
+    public long ID { get; set; }
+    [Column(Name = "Name", DataType = typeof(string))]
+    [Index("Name")]
+    public string Name { get; set; }
+    [Column(Name = "Born", DataType = typeof(DateTime))]
+    public DateTime Born { get; set; }
+}
+
+public class SQLiteTests
+{
+    [Fact]
+    public void TableLifecycleOnAFile()
+    {
+        var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db");
+        try
+        {
+            using var db = new SQLite(file);
+            Assert.False(db.IsTableExist(typeof(Person)));
+            db.CreateTable(typeof(Person));
+            Assert.True(db.IsTableExist(typeof(Person)));
+
+            var born = new DateTime(1990, 5, 17, 8, 30, 15, 250);
+            db.Insert(new Person { Name = "Ann", Born = born });
+            db.InsertRange(new object[] { new Person { Name = "Bob", Born = born.AddDays(1) }, new Person { Name = "Cid", Born = born.AddDays(2) } });
+            Assert.Equal(3, db.Select<Person>().Count());
+
+            var bob = Assert.Single(db.Select<Person>(" = 2"));
+            Assert.Equal(("Bob", born.AddDays(1)), (bob.Name, bob.Born));
+
+            bob.Name = "Bobby";
+            db.Update(bob);
+            Assert.Equal(new[] { "Ann", "Bobby", "Cid" }, db.Select<Person>().OrderBy(p => p.ID).Select(p => p.Name));
+
+            Assert.True(db.IsExist<Person>(new Person { ID = 3 }));
+            db.UpdateOrInsert<Person>(new Person { ID = 3, Name = "Cy", Born = born });
+            db.UpdateOrInsert<Person>(new Person { ID = 9, Name = "Dee", Born = born });
+            Assert.Equal(new[] { "Ann", "Bobby", "Cy", "Dee" }, db.Select<Person>().OrderBy(p => p.ID).Select(p => p.Name));
+            Assert.Equal(born, Assert.Single(db.Select<Person>(new Person { ID = 3 })).Born);
+
+            Assert.Equal(1, db.Delete<Person>(" WHERE Name = 'Ann'"));
+            Assert.Equal(3, db.Select<Person>().Count());
+        }
+        finally
+        {
+            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
+            File.Delete(file);
+        }
+    }
+}

@@ -324,7 +324,7 @@ namespace Shared.Windows.Win32
         /// Reads a null-terminated path at a fixed offset in the .lnk file; any read error gives
         /// null.
         /// </summary>
-        static string? TryResolveShortcutTarget(string shortcutPath)
+        internal static string? TryResolveShortcutTarget(string shortcutPath)
         {
             try
             {
@@ -520,11 +520,11 @@ namespace Shared.Windows.Win32
             currentSize.Width = monitor.Right - monitor.Left-1;
             currentSize.Height = monitor.Bottom - monitor.Top ;
 
-            if (data.uEdge == User32.ABE_LEFT || data.uEdge == User32.ABE_RIGHT)
+            if (data.uEdge == Shell32.ABE_LEFT || data.uEdge == Shell32.ABE_RIGHT)
             {
                 data.rc.Top = monitor.Top;
                 data.rc.Bottom = (int)currentSize.Height;
-                if (data.uEdge == User32.ABE_LEFT)
+                if (data.uEdge == Shell32.ABE_LEFT)
                 {
                     data.rc.Left = monitor.Left;
                     // The window width is in device-independent units; at a 1.5 scale, 200 units

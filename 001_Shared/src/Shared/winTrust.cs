@@ -106,3 +106,84 @@ namespace Shared
         WholeChain = 1,
     }
 }
+
+namespace Shared
+{
+    using System;
+    using System.Runtime.InteropServices;
+    using System.Security.Cryptography.X509Certificates;
+
+    /// <summary>
+    /// Authenticode: the signer of a file whose signature WinVerifyTrust accepts.
+    /// </summary>
+    public static class WinTrust
+    {
+        // WINTRUST_ACTION_GENERIC_VERIFY_V2
+        private static readonly Guid GenericVerifyV2 = new Guid("00AAC56B-CD44-11d0-8CC2-00C04FC295EE");
+
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        private struct WinTrustFileInfo
+        {
+            public uint cbStruct;
+            public string pcwszFilePath;
+            public IntPtr hFile;
+            public IntPtr pgKnownSubject;
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct WinTrustData
+        {
+            public uint cbStruct;
+            public IntPtr pPolicyCallbackData;
+            public IntPtr pSIPClientData;
+            public WinTrustDataUIChoice dwUIChoice;
+            public WinTrustDataRevocationChecks fdwRevocationChecks;
+            public WinTrustDataChoice dwUnionChoice;
+            public IntPtr pFile;
+            public WinTrustDataStateAction dwStateAction;
+            public IntPtr hWVTStateData;
+            public IntPtr pwszURLReference;
+            public uint dwProvFlags;
+            public WinTrustDataUIContext dwUIContext;
+        }
+
+        [DllImport("wintrust.dll", CharSet = CharSet.Unicode)]
+        private static extern int WinVerifyTrust(IntPtr hwnd, [MarshalAs(UnmanagedType.LPStruct)] Guid pgActionID, ref WinTrustData pWVTData);
+
+        /// <summary>
+        /// The signer's name (the certificate's simple name), or null when the file has no valid
+        /// signature.
+        /// </summary>
+        public static string GetSigner(string fileFullName)
+        {
+            var fileInfo = new WinTrustFileInfo { cbStruct = (uint)Marshal.SizeOf<WinTrustFileInfo>(), pcwszFilePath = fileFullName };
+            IntPtr pFile = Marshal.AllocHGlobal(Marshal.SizeOf<WinTrustFileInfo>());
+            try
+            {
+                Marshal.StructureToPtr(fileInfo, pFile, false);
+                var data = new WinTrustData
+                {
+                    cbStruct = (uint)Marshal.SizeOf<WinTrustData>(),
+                    dwUIChoice = WinTrustDataUIChoice.None,
+                    fdwRevocationChecks = WinTrustDataRevocationChecks.None,
+                    dwUnionChoice = WinTrustDataChoice.File,
+                    pFile = pFile,
+                    dwStateAction = WinTrustDataStateAction.Ignore,
+                };
+                if (WinVerifyTrust(IntPtr.Zero, GenericVerifyV2, ref data) != 0)
+                {
+                    return null;
+                }
+#pragma warning disable SYSLIB0057
+                using var certificate = new X509Certificate2(X509Certificate.CreateFromSignedFile(fileFullName));
+#pragma warning restore SYSLIB0057
+                return certificate.GetNameInfo(X509NameType.SimpleName, false);
+            }
+            finally
+            {
+                Marshal.DestroyStructure<WinTrustFileInfo>(pFile);
+                Marshal.FreeHGlobal(pFile);
+            }
+        }
+    }
+}

@@ -26,6 +26,8 @@ using Extension = Shared.Extension;
 
 namespace Shared.Control;
 
+using Properties = Shared.Resources.Properties;
+
 public partial class PropertyControl : UserControl
 {
     #region File Variable
@@ -187,7 +189,7 @@ public partial class PropertyControl : UserControl
     private Grid BuildGridItem(UIElement header, UIElement control, PropertyExtensionAttribute propertyAttribute)
     {
         // Builds one labelled row: the header goes in the first cell and the input in the next.
-        // Vertical stacks them, using HeaderWidth and ControlWidth as row heights. Horizon and Box
+        // Vertical stacks them, using HeaderWidth and ControlWidth as row heights. Horizontal and Box
         // put them side by side.
         Grid itemContainer = new();
         itemContainer.Children.Add(control);
@@ -206,7 +208,7 @@ public partial class PropertyControl : UserControl
                 Grid.SetRow(control, 1);
                 break;
 
-            case LayoutOrientation.Horizon:
+            case LayoutOrientation.Horizontal:
             case LayoutOrientation.Box:
                 itemContainer.ColumnDefinitions.Insert(itemContainer.ColumnDefinitions.Count, new ColumnDefinition { Width = DoubleToGridLength(propertyAttribute.HeaderWidth) });
                 itemContainer.ColumnDefinitions.Insert(itemContainer.ColumnDefinitions.Count, new ColumnDefinition { Width = DoubleToGridLength(propertyAttribute.ControlWidth) });
@@ -420,7 +422,7 @@ public partial class PropertyControl : UserControl
                         {
                             Separator separator = new();
                             separator.BorderThickness = new Thickness(0.5);
-                            separator.BorderBrush = new SolidColorBrush(Colors.LightGray);
+                            separator.BorderBrush = new SolidColorBrush(System.Windows.Media.Colors.LightGray);
                             Grid.SetColumn(separator, 1);
                             Grid.SetRow(separator, currentRowNo);
 
@@ -461,7 +463,7 @@ public partial class PropertyControl : UserControl
                                 // spanning both columns, then the header text on its own line.
                                 Separator separator = new();
                                 separator.BorderThickness = new Thickness(0.5);
-                                separator.BorderBrush = new SolidColorBrush(Colors.LightGray);
+                                separator.BorderBrush = new SolidColorBrush(System.Windows.Media.Colors.LightGray);
                                 Grid.SetColumn(separator, 0);
                                 Grid.SetRow(separator, currentRowNo);
                                 Grid.SetColumnSpan(separator, 2);

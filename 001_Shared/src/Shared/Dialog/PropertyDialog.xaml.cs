@@ -13,6 +13,8 @@ using System.Windows.Threading;
 
 namespace Shared.Dialog
 {
+    using Properties = Shared.Resources.Properties;
+
     /// <summary>
     /// PropertyDialog.xaml の相互作用ロジック
     /// </summary>

@@ -246,6 +246,33 @@ namespace Shared.Print
         }
 
         /// <summary>
+        /// Draws one ticket: each TextFormat as its text, each QRCodeFormat as a QR code of the
+        /// item's text, at the layout's position.
+        /// </summary>
+        public void Draw(DrawingContext drawingContext, object item)
+        {
+            foreach (var format in PrintFormats ?? new List<BasePrintFormat>())
+            {
+                if (format is TextFormat text)
+                {
+                    var formatted = new FormattedText(text.Text ?? "", System.Globalization.CultureInfo.CurrentCulture, text.Direction,
+                        new Typeface(text.FontName ?? "Segoe UI"), text.FontSize > 0 ? text.FontSize : 12, new SolidColorBrush(text.FontColor), Dpi > 0 ? Dpi / 96 : 1);
+                    drawingContext.DrawText(formatted, new Point(text.X, text.Y));
+                }
+                else if (format is QRCodeFormat qr)
+                {
+                    var hints = new Dictionary<EncodeHintType, object> { [EncodeHintType.ERROR_CORRECTION] = qr.CorrectionLevel ?? ZXing.QrCode.Internal.ErrorCorrectionLevel.M };
+                    var matrix = new ZXing.QrCode.QRCodeWriter().encode(item?.ToString() ?? "", BarcodeFormat.QR_CODE, 0, 0, hints);
+                    double scale = Math.Max(1, qr.Scale);
+                    for (int y = 0; y < matrix.Height; y++)
+                        for (int x = 0; x < matrix.Width; x++)
+                            if (matrix[x, y])
+                                drawingContext.DrawRectangle(Brushes.Black, null, new Rect(qr.X + x * scale, qr.Y + y * scale, scale, scale));
+                }
+            }
+        }
+
+        /// <summary>
         /// The stream is left open on purpose, since the BitmapImage reads from it when it decodes.
         /// </summary>
         private BitmapImage ConvertToImage(System.Drawing.Image image)

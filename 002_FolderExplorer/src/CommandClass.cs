@@ -174,7 +174,7 @@ namespace FolderExplorer
                     LinkName = System.IO.Path.GetFileName(Path);
                 }
             }
-            else if (Grid != null && Grid.SelectedItem is FolderItemModel fldItem)
+            else if (Grid != null && Grid.SelectedItem is FolderNode fldItem)
             {
                 Path = fldItem.FolderFullName;
                 LinkName = fldItem.FolderName;

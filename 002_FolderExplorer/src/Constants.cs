@@ -34,7 +34,7 @@ namespace FolderExplorer
         /// <summary>
         /// MenusControlを適用したコントロール
         /// </summary>
-        public required Control Control { get; set; }
+        public Control Control { get; set; }
 
         public ControlType ControlType { get; set; }
         /// <summary>

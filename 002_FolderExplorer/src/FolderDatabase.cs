@@ -10,7 +10,6 @@ using Shared.Core;
 using Shared.Data.SQLite;
 using ClosedXML.Excel;
 using FolderExplorer.Properties;
-using Shared.Extensions;
 using System.Windows.Documents;
 using Shared.WPF;
 

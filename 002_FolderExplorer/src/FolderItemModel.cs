@@ -47,7 +47,7 @@ namespace FolderExplorer {
                 // Exact matches are tested before any HasFlag test, so a single status gets its
                 // strong colour and a combination falls to the lighter colour of the first flag it
                 // contains.
-                if ( _updatestatus == UpdateStatus.Unknwon ) {
+                if ( _updatestatus == UpdateStatus.Same ) {
                     return Brushes.Transparent;
                 }
                 if ( _updatestatus == UpdateStatus.Updated ) {

@@ -338,7 +338,7 @@ namespace FolderExplorer
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		public async Task<UpdateStatus> UpdateFiles(bool fDiffCheck)
+		public async Task<UpdateStatus> UpdateFiles(bool fDiffCheck = false)
 		{
 			long totalsize = 0;
 			long totalupdates = 0;
@@ -387,7 +387,7 @@ namespace FolderExplorer
 						FileUpdatedElement toupdate = FileItemModel.CompareFileElements(_file, Files[i]);
 
 						// Bitwise & with the options
-						toupdate = toupdate & GlobalOptions.Options.CompareElements;
+						toupdate = toupdate & (FileUpdatedElement)GlobalOptions.Options.CompareElements;
 						if (toupdate != FileUpdatedElement.None)
 						{
 							if (Files[i].UpdateStatus == UpdateStatus.Deleted)
@@ -545,7 +545,7 @@ namespace FolderExplorer
 				{
 					// Only files whose attributes share at least one bit with the SearchFileType
 					// option are listed; others add nothing to any total.
-					if ((file.Attributes & GlobalOptions.Options.SearchFileType) != (FileAttributes)0)
+					if ((file.Attributes & (FileAttributes)GlobalOptions.Options.SearchFileType) != (FileAttributes)0)
 					{
 						try
 						{

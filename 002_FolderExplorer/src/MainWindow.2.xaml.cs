@@ -4,7 +4,6 @@ using FolderExplorer.Properties;
 using Microsoft.Win32;
 
 using Shared;
-using Shared.Card;
 using Shared.Core;
 using Shared.WPF;
 

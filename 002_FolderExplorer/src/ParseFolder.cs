@@ -134,7 +134,7 @@ namespace FolderExplorer
 
             // The root node has no parent, and its FolderName holds the full path, while the name
             // of every child is only its last segment.
-            FolderNode folder = new(null);
+            FolderNode folder = new((NameMapper)null);
 
 
             threadPool.MaxThreadCount = GlobalOptions.Options.ThreadCount;
@@ -198,7 +198,7 @@ namespace FolderExplorer
             var result = folder.CompareFolderElements(p);
             // Only the differences selected in CompareElements mark the root as Updated, and any
             // other difference leaves it Same.
-            if ((result & GlobalOptions.Options.CompareElements) != 0)
+            if ((result & (FolderUpdateElement)GlobalOptions.Options.CompareElements) != 0)
             {
                 folder.UpdateStatus = UpdateStatus.Updated;
                 folder.Date = DateTime.Now;
@@ -404,7 +404,7 @@ namespace FolderExplorer
                             // extra attributes is kept only if it shares a flag with
                             // SearchFolderType.
                             if (folder.Attributes != FileAttributes.Directory &&
-                                (folder.Attributes & GlobalOptions.Options.SearchFolderType) == 0)
+                                (folder.Attributes & (FileAttributes)GlobalOptions.Options.SearchFolderType) == 0)
                             {
                                 continue;
                             }
@@ -452,7 +452,7 @@ namespace FolderExplorer
                                 var result = currentNode.CompareFolderElements(folder);
                                 // Node fields are refreshed only when a selected compare element
                                 // differs. The file update below runs in either case.
-                                if ((result & GlobalOptions.Options.CompareElements) != 0)
+                                if ((result & (FolderUpdateElement)GlobalOptions.Options.CompareElements) != 0)
                                 {
                                     currentNode.Date = DateTime.Now;
                                     currentNode.FolderFullName = folder.FullName;
@@ -511,7 +511,7 @@ namespace FolderExplorer
                         if ((folder.Attributes & System.IO.FileAttributes.Directory) != 0)
                         {
                             if (folder.Attributes != FileAttributes.Directory &&
-                                (folder.Attributes & GlobalOptions.Options.SearchFolderType) == 0)
+                                (folder.Attributes & (FileAttributes)GlobalOptions.Options.SearchFolderType) == 0)
                             {
                                 continue;
                             }

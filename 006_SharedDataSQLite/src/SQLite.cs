@@ -68,6 +68,12 @@ namespace Shared.Data.SQLite
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
+        public IEnumerable<T> Query<T>(string query, object param, DbTransaction transaction = null)
+        {
+            return _sqliteConnection.Query<T>(query, param, transaction);
+        }
+
+        [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public IDbTransaction BeginTransaction()
         {
             return _sqliteConnection.BeginTransaction();

@@ -37,7 +37,7 @@ public class FileFolderItemModel : BindableObject
 			// Added|Updated gives YellowGreen and Deleted|Added gives IndianRed.
 			get
 			{
-				if (this._updatestatus == UpdateStatus.None)
+				if (this._updatestatus == UpdateStatus.Same)
 				{
 					return System.Windows.Media.Brushes.Transparent;
 				}

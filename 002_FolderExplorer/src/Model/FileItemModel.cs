@@ -46,7 +46,7 @@ namespace FolderExplorer.Model
             {
                 // The exact single values are tested first; the HasFlag tests below only see
                 // combinations of flags or values outside Added, Updated and Deleted.
-                if (_updatestatus == UpdateStatus.None)
+                if (_updatestatus == UpdateStatus.Same)
                 {
                     return Brushes.Transparent;
                 }

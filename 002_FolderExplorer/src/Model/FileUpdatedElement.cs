@@ -9,6 +9,7 @@ namespace FolderExplorer.Model
     [Flags]
     public enum FileUpdatedElement
     {
+        None = 0,
         Name = 1 << 0,
         Attributes = 1 << 1,
         CreationTime = 1 << 2,

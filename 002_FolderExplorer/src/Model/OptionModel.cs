@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using FolderExplorer.Model;
 
 using Shared.Core;
-using Shared.ViewModel;
 
 namespace FolderExplorer.Model;
 

@@ -616,7 +616,7 @@ namespace FolderExplorer
                 readed = ErrorFileCollection.CopyTo(errors, next, ReadCount);
                 foreach (var item in errors)
                 {
-                    nodeIndexList[item.FolderID].AddErrorFile(item);
+                    nodeIndexList[item.FolderID].AddErrorFile(item, false);
 
                     next = Math.Max((int)item.ID, next);
 

@@ -163,18 +163,20 @@ namespace FolderExplorer
 		}
 
 		[MethodImpl(MethodImplOptions.AggressiveInlining)]
-		public long AddErrorFile(FileErrorItemModel item)
+		public long AddErrorFile(FileErrorItemModel item, bool cascade = true)
 		{
 			Interlocked.Add(ref _ErrorFileCount, 1);
 			RaisePropertyChanged("ErrorFileCount");
 			// With cascading on, every ancestor gets its own copy of the error entry, so each
-			// folder's list holds the errors of its whole subtree.
-			if (GlobalOptions.Options.CascadeErrorFiles)
+			// folder's list holds the errors of its whole subtree. Saved lists already hold those
+			// copies, so rows read back from a file are added without cascading.
+			if (cascade && GlobalOptions.Options.CascadeErrorFiles)
 			{
 				if (Parent != null)
 				{
 					FileErrorItemModel temp = new FileErrorItemModel
 					{
+						ErrorDescription = item.ErrorDescription,
 						FileName = item.FileName,
 						Attributes = item.Attributes,
 						CreationTime = item.CreationTime,
@@ -363,9 +365,9 @@ namespace FolderExplorer
 					break;
 			}
 
-			// A diff pass needs this node to have been scanned before; a node marked Added has no
-			// earlier file list, so it takes the full-scan branch below.
-			if (fDiffCheck && (UpdateStatus != UpdateStatus.Added))
+			// A diff pass needs this node to have been scanned before; a node found in this pass
+			// has no earlier file list, so it takes the full-scan branch below.
+			if (fDiffCheck && IsParsed)
 			{
 				int i;
 
@@ -424,6 +426,7 @@ namespace FolderExplorer
 								{
 									status |= UpdateStatus.Updated;
 									toupdate |= FileUpdatedElement.Hash;
+									Files[i].HashValue = hc;
 								}
 							}
 							if (GlobalOptions.Options.CheckDigitalSignature)
@@ -433,8 +436,18 @@ namespace FolderExplorer
 								{
 									status |= UpdateStatus.Updated;
 									toupdate |= FileUpdatedElement.Sign;
+									Files[i].Signer = _signer;
 								}
 							}
+							// The item takes the file's current values, so the grid shows them and the
+							// next Update compares against them; its day entries move with it.
+							RemoveFileCountByDate(Files[i]);
+							Files[i].FileSize = _file.Length;
+							Files[i].Attributes = _file.Attributes;
+							Files[i].CreationTime = _file.CreationTime;
+							Files[i].LastAccessTime = _file.LastAccessTime;
+							Files[i].LastWriteTime = _file.LastWriteTime;
+							AddFileCountByDate(Files[i]);
 							Files[i].UpdateStatus = UpdateStatus.Updated;
 							Files[i].UpdatedElements = toupdate;
 							status |= UpdateStatus.Updated;
@@ -511,7 +524,7 @@ namespace FolderExplorer
 					item.Date = DateTime.Now;
 					item.Folder = this;
 					item.UpdateStatus = UpdateStatus.Added;
-					if (FileFolderNameMapper == null)
+					if (FileFolderNameMapper == null || !GlobalOptions.Options.AnonymizeFileName)
 					{
 						item.FileName = file.Name;
 					}
@@ -610,7 +623,7 @@ namespace FolderExplorer
 							item.FileSize = file.Length;
 							item.Date = DateTime.Now;
 							item.Folder = this;
-							if (FileFolderNameMapper == null)
+							if (FileFolderNameMapper == null || !GlobalOptions.Options.AnonymizeFileName)
 							{
 								item.FileName = file.Name;
 							}

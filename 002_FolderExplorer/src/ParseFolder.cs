@@ -140,7 +140,7 @@ namespace FolderExplorer
             threadPool.MaxThreadCount = GlobalOptions.Options.ThreadCount;
             // With anonymizing on, the root shares this instance's mapper, so names map to the
             // same indexes across the whole tree.
-            if (GlobalOptions.Options.AnonymizeFolderName == true)
+            if (GlobalOptions.Options.AnonymizeFolderName == true || GlobalOptions.Options.AnonymizeFileName == true)
             {
                 folder.FileFolderNameMapper = FileFolderNameMapper;
             }
@@ -416,7 +416,7 @@ namespace FolderExplorer
                             // update and is tagged Added.
                             if (currentNode == null)
                             {
-                                childNode = new FolderNode(GlobalOptions.Options.AnonymizeFolderName ? FileFolderNameMapper : null);
+                                childNode = new FolderNode(GlobalOptions.Options.AnonymizeFolderName || GlobalOptions.Options.AnonymizeFileName ? FileFolderNameMapper : null);
                                 childNode.Parent = node;
                                 childNode.Date = DateTime.Now;
                                 childNode.FolderFullName = folder.FullName;
@@ -515,7 +515,7 @@ namespace FolderExplorer
                             {
                                 continue;
                             }
-                            childNode = new FolderNode(GlobalOptions.Options.AnonymizeFolderName ? FileFolderNameMapper : null);
+                            childNode = new FolderNode(GlobalOptions.Options.AnonymizeFolderName || GlobalOptions.Options.AnonymizeFileName ? FileFolderNameMapper : null);
                             // If one child fails, the error is logged and its siblings are still
                             // scanned. The failed child is not added to the tree or queued for
                             // scanning.

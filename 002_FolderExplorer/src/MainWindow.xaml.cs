@@ -853,6 +853,9 @@ namespace FolderExplorer
             dataGridErrorFiles.ItemsSource = null;
             dataGridFolders.ItemsSource = null;
             dataGridFileTypes.ItemsSource = null;
+            dataGridLastWrite.ItemsSource = null;
+            dataGridCreation.ItemsSource = null;
+            dataGridLastAccess.ItemsSource = null;
 
             // ステータス
             statusLabelStatus.Text = "";
@@ -894,6 +897,9 @@ namespace FolderExplorer
             dataGridErrorFiles.ItemsSource = null;
             dataGridFolders.ItemsSource = null;
             dataGridFileTypes.ItemsSource = null;
+            dataGridLastWrite.ItemsSource = null;
+            dataGridCreation.ItemsSource = null;
+            dataGridLastAccess.ItemsSource = null;
 
             // ステータス
             statusLabelStatus.Text = "";
@@ -1063,6 +1069,10 @@ namespace FolderExplorer
                     var task = new Task(() => { folderDatabase.Save(filename, RootFolderNode); });
                     task.Start();
                     await task;
+
+                    DataFileName = filename;
+                    IsDataUpdated = false;
+                    UpdateApplicationTitle();
 
                     textBlockProgressLabel.Visibility = Visibility.Hidden;
                     progressStatus.Visibility = Visibility.Hidden;
@@ -1518,7 +1528,8 @@ namespace FolderExplorer
 
         private void CommandBinding_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-
+            // The search button is enabled by the same rule as the toolbar's Search.
+            e.CanExecute = e.Parameter as string == "Search" && CanExecute(new Parameter { CommandId = ToolbarCommand.Search });
         }
 
         private void CommandBinding_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -1618,6 +1629,19 @@ namespace FolderExplorer
                 textBoxSearch.IsEnabled = true;
 
                 IsDataUpdated = true;
+
+                // A scan started with /F is saved to the /D file once it completes.
+                if (!string.IsNullOrWhiteSpace(Parameter?.SaveDataPath))
+                {
+                    using (folderDatabase)
+                    {
+                        folderDatabase.Save(Parameter.SaveDataPath, RootFolderNode);
+                    }
+                    DataFileName = Parameter.SaveDataPath;
+                    IsDataUpdated = false;
+                    Parameter.SaveDataPath = null;
+                    UpdateApplicationTitle();
+                }
 
                 UpdateStatusBarLabel();
             }
@@ -1965,6 +1989,11 @@ namespace FolderExplorer
                 else if (((DataGrid)sender).SelectedItem != null && ((DataGrid)sender).SelectedItem is FolderNode)
                 {
                     path = ((FolderNode)((DataGrid)sender).SelectedItem).FolderFullName;
+                }
+                else if (((DataGrid)sender).SelectedItem is LogItem log)
+                {
+                    // A search hit opens its file, or its folder when it is a folder hit.
+                    path = string.IsNullOrWhiteSpace(log.FileFullName) ? log.FolderName : log.FileFullName;
                 }
             }
 

@@ -71,7 +71,7 @@ namespace Shared.Data
                     }
 
                     dateTimeValue = DateTime.Parse(us);
-                    dateTimeValue = dateTimeValue.AddSeconds(double.Parse(qs));
+                    dateTimeValue = dateTimeValue.AddTicks((long)Math.Round(double.Parse(qs) * TimeSpan.TicksPerSecond));
                     return true;
                 }
                 catch

@@ -29,7 +29,7 @@ public class SQLiteTests
             db.CreateTable(typeof(Person));
             Assert.True(db.IsTableExist(typeof(Person)));
 
-            var born = new DateTime(1990, 5, 17, 8, 30, 15, 250);
+            var born = new DateTime(1990, 5, 17, 8, 30, 15).AddTicks(1329935);
             db.Insert(new Person { Name = "Ann", Born = born });
             db.InsertRange(new object[] { new Person { Name = "Bob", Born = born.AddDays(1) }, new Person { Name = "Cid", Born = born.AddDays(2) } });
             Assert.Equal(3, db.Select<Person>().Count());

@@ -3,23 +3,29 @@ using System.Collections.ObjectModel;
 namespace System.Collections.Generic
 {
     /// <summary>
-    /// 作業スレッドから変更できる ObservableCollection：変更は作成したスレッドの
-    /// SynchronizationContext 上で行い、変更通知もそのスレッド（画面のスレッド）に届く
+    /// 作業スレッドから変更できる ObservableCollection：変更は画面のスレッド（最初に
+    /// SynchronizationContext のあるスレッドでコレクションを作ったスレッド）で行い、変更通知も
+    /// そのスレッドに届く。作業スレッドで作られたコレクションも同じスレッドを使う
     /// </summary>
     public class ThreadSafeObservableCollection<T> : ObservableCollection<T>
     {
-        private readonly SynchronizationContext _context = SynchronizationContext.Current;
         private readonly object _lock = new object();
+
+        public ThreadSafeObservableCollection()
+        {
+            CollectionOwner.Context ??= SynchronizationContext.Current;
+        }
 
         private void Run(Action action)
         {
-            if (_context == null || SynchronizationContext.Current == _context)
+            var context = CollectionOwner.Context;
+            if (context == null || SynchronizationContext.Current == context)
             {
                 lock (_lock) { action(); }
             }
             else
             {
-                _context.Send(_ => { lock (_lock) { action(); } }, null);
+                context.Send(_ => { lock (_lock) { action(); } }, null);
             }
         }
 
@@ -28,5 +34,10 @@ namespace System.Collections.Generic
         protected override void SetItem(int index, T item) => Run(() => base.SetItem(index, item));
         protected override void MoveItem(int oldIndex, int newIndex) => Run(() => base.MoveItem(oldIndex, newIndex));
         protected override void ClearItems() => Run(() => base.ClearItems());
+    }
+
+    internal static class CollectionOwner
+    {
+        internal static SynchronizationContext Context;
     }
 }

@@ -365,9 +365,10 @@ namespace FolderExplorer
 					break;
 			}
 
-			// A diff pass needs this node to have been scanned before; a node found in this pass
-			// has no earlier file list, so it takes the full-scan branch below.
-			if (fDiffCheck && IsParsed)
+			// A diff pass needs this node to have been scanned before; a node just marked Added has
+			// no earlier file list, so it takes the full-scan branch below. One added by an earlier
+			// pass has been parsed since and is compared like any other.
+			if (fDiffCheck && (UpdateStatus != UpdateStatus.Added || IsParsed))
 			{
 				int i;
 

@@ -271,12 +271,13 @@ namespace FolderExplorer
             await task;
 
             // The first task only dispatches the root, and WaitAll covers the pool slots. Calls
-            // that ran inline or are still nested are caught by the counter loop below.
+            // that ran inline or are still nested are caught by the counter loop below, which
+            // waits without holding the calling (UI) thread that the workers' collection changes need.
             await threadPool.WaitAll();
 
             while (CallsktackCount > 0)
             {
-                Thread.Sleep(10);
+                await Task.Delay(10);
             }
 
             if (completed != null)

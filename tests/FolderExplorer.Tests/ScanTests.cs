@@ -187,3 +187,99 @@ public class ScanTests : IDisposable
         Assert.Equal(187L, node.FolderSize);
     }
 }
+
+/// <summary>
+/// Scans and rescans on a single-threaded message loop standing in for the window's UI thread,
+/// which owns the tree's collections as in the running program.
+/// </summary>
+public class UiThreadScanTests : IDisposable
+{
+    private readonly string root = Directory.CreateTempSubdirectory().FullName;
+
+    public void Dispose() => Directory.Delete(root, true);
+
+    private static List<string> Folders(string path) => Directory.GetDirectories(path, "*", SearchOption.AllDirectories).Append(path).ToList();
+
+    private long SizeOnDisk() => Directory.GetFiles(root, "*", SearchOption.AllDirectories).Sum(f => new FileInfo(f).Length);
+
+    [Fact]
+    public async Task ParseAndUpdateFinishWhileTheUiThreadOwnsTheCollections()
+    {
+        GlobalOptions.Options = new OptionModel();
+        var level = new List<string> { root };
+        for (int depth = 0; depth < 5; depth++)
+        {
+            level = level.SelectMany(p => Enumerable.Range(0, 4).Select(i => Directory.CreateDirectory(Path.Combine(p, $"d{i}")).FullName)).ToList();
+        }
+        foreach (var folder in Folders(root)) File.WriteAllBytes(Path.Combine(folder, "f.txt"), new byte[3]);
+
+        var owner = typeof(ThreadSafeObservableCollection<>).Assembly.GetType("System.Collections.Generic.CollectionOwner").GetField("Context", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        var before = owner.GetValue(null);
+        using var ui = new MessageLoop();
+        owner.SetValue(null, ui);
+        try
+        {
+            var parser = new ParseFolder();
+            var done = new TaskCompletionSource();
+            parser.CompletedEvent += (s, e) => done.TrySetResult();
+            var node = await ui.Run(() => parser.Parse(root)).WaitAsync(TimeSpan.FromSeconds(60));
+            await done.Task.WaitAsync(TimeSpan.FromSeconds(60));
+            Assert.Equal(SizeOnDisk(), node.FolderSize);
+
+            for (int pass = 1; pass <= 3; pass++)
+            {
+                foreach (var folder in Folders(root)) File.WriteAllBytes(Path.Combine(Directory.CreateDirectory(Path.Combine(folder, $"n{pass}")).FullName, "g.txt"), new byte[pass]);
+                await ui.Run(() => parser.Update(node)).WaitAsync(TimeSpan.FromSeconds(60));
+                Assert.Equal(SizeOnDisk(), node.FolderSize);
+            }
+        }
+        finally
+        {
+            owner.SetValue(null, before);
+        }
+    }
+
+    /// <summary>A thread that runs what is posted to it, one at a time, as a window's message loop does.</summary>
+    private sealed class MessageLoop : SynchronizationContext, IDisposable
+    {
+        private readonly System.Collections.Concurrent.BlockingCollection<Action> queue = new();
+        private readonly Thread thread;
+
+        public MessageLoop()
+        {
+            thread = new Thread(() =>
+            {
+                SetSynchronizationContext(this);
+                foreach (var action in queue.GetConsumingEnumerable()) action();
+            }) { IsBackground = true };
+            thread.Start();
+        }
+
+        public override void Post(SendOrPostCallback d, object state) => queue.Add(() => d(state));
+
+        public override void Send(SendOrPostCallback d, object state)
+        {
+            if (Thread.CurrentThread == thread)
+            {
+                d(state);
+                return;
+            }
+            using var sent = new ManualResetEventSlim();
+            queue.Add(() => { try { d(state); } finally { sent.Set(); } });
+            sent.Wait();
+        }
+
+        public Task<T> Run<T>(Func<Task<T>> start)
+        {
+            var result = new TaskCompletionSource<T>();
+            Post(async _ =>
+            {
+                try { result.SetResult(await start()); }
+                catch (Exception e) { result.SetException(e); }
+            }, null);
+            return result.Task;
+        }
+
+        public void Dispose() => queue.CompleteAdding();
+    }
+}

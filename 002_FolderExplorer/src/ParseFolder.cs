@@ -202,9 +202,9 @@ namespace FolderExplorer
             {
                 folder.UpdateStatus = UpdateStatus.Updated;
                 folder.Date = DateTime.Now;
-                folder.Parent = null;
                 folder.FolderFullName = p.FullName;
-                folder.FolderName = p.FullName;
+                // As in Parse, only a root holds its full path as its name.
+                folder.FolderName = folder.Parent == null ? p.FullName : p.Name;
                 folder.Attributes = p.Attributes;
                 folder.CreationTime = p.CreationTime;
                 folder.LastAccessTime = p.LastAccessTime;

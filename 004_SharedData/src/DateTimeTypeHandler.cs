@@ -70,8 +70,8 @@ namespace Shared.Data
                         qs = "0";
                     }
 
-                    dateTimeValue = DateTime.Parse(us);
-                    dateTimeValue = dateTimeValue.AddTicks((long)Math.Round(double.Parse(qs) * TimeSpan.TicksPerSecond));
+                    dateTimeValue = DateTime.Parse(us, CultureInfo.InvariantCulture);
+                    dateTimeValue = dateTimeValue.AddTicks((long)Math.Round(double.Parse(qs, CultureInfo.InvariantCulture) * TimeSpan.TicksPerSecond));
                     return true;
                 }
                 catch

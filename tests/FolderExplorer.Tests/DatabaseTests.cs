@@ -1,3 +1,4 @@
+using System.Globalization;
 using FolderExplorer.Model;
 using Xunit;
 
@@ -33,10 +34,18 @@ public class DatabaseTests : IDisposable
         {
             saving.Save(file, roots);
         }
+        // Opened where the decimal mark is a comma: the stored times still read back exactly.
         var loaded = new ThreadSafeObservableCollection<FolderNode>();
-        using (var opening = new FolderDatabase())
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
         {
+            using var opening = new FolderDatabase();
             Assert.True(opening.Open(file, loaded));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
         }
 
         var before = Flatten(Assert.Single(roots)).ToList();

@@ -139,6 +139,23 @@ public class ScanTests : IDisposable
     }
 
     [Fact]
+    public async Task UpdateOfASubfolderKeepsItInTheTree()
+    {
+        Write(Path.Combine("photos", "raw", "a.txt"), 10);
+        var parser = new ParseFolder();
+        var node = (await Scan(parser, root))[0];
+        var photos = Child(node, "photos");
+        var raw = Child(photos, "raw");
+
+        Write(Path.Combine("photos", "raw", "b.txt"), 100);
+        Directory.SetLastWriteTime(Path.Combine(root, "photos", "raw"), Day2);
+        await parser.Update(raw);
+
+        Assert.Equal((photos, "raw"), (raw.Parent, raw.FolderName));
+        Assert.Equal((110L, 110L, 2L), (node.FolderSize, photos.FolderSize, node.FolderFileCount));
+    }
+
+    [Fact]
     public async Task CancelStopsTheScanAndCompletedStillComes()
     {
         for (int i = 0; i < 2000; i++)

@@ -15,4 +15,14 @@ public class ResourcesTests
         Assert.Equal("HeaderSize", Shared.Resources.Properties.GetString("HeaderSize"));
         Assert.Equal("{NoSuchKey}", Shared.Resources.Properties.GetString("{NoSuchKey}"));
     }
+
+    [Fact]
+    public void TheColourListThatPropertyDialogReadsIsEmbeddedInShared()
+    {
+        using var stream = typeof(Shared.Colors).Assembly.GetManifestResourceStream("Shared.Resources.colors_all.txt");
+        Assert.NotNull(stream);
+        var lines = new StreamReader(stream).ReadToEnd().TrimEnd('\n').Split('\n');
+        Assert.NotEmpty(lines);
+        Assert.All(lines, line => Assert.Matches("^#[0-9A-F]{8},[A-Za-z]+$", line));
+    }
 }

@@ -123,7 +123,7 @@ public partial class PropertyControl : UserControl
 
         FileName = null;
 
-        Shared.Core.Directories.SetTargetApplication(Assembly.GetExecutingAssembly());
+        Shared.Core.Directories.SetTargetApplication(Assembly.GetEntryAssembly());
         Shared.Core.Directories.PrepareDirectories();
 
         InitializeComponent();

@@ -79,7 +79,7 @@ namespace Shared.Dialog
             this.DataContext = this;
             FileName = null;
 
-            Directories.SetTargetApplication(Assembly.GetExecutingAssembly());
+            Directories.SetTargetApplication(Assembly.GetEntryAssembly());
             Directories.PrepareDirectories();
 
             Loaded += OnLoaded;

@@ -24,8 +24,9 @@ namespace FolderExplorer
 
                     if (arg[0] == '/')
                     {
-                        if (i + 1 >= e.Args.Length) break;
                         if (arg.Length < 2) continue;
+                        // /A takes no value; every other switch needs a next argument.
+                        if (i + 1 >= e.Args.Length && arg[1] != 'A') break;
 
                         // Only the second character picks the switch, case-sensitively, so
                         // "/Folder" acts as /F.

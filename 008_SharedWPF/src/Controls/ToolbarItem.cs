@@ -18,5 +18,6 @@ namespace Shared.WPF.Controls
         public ToolbarItem[] Menu { get; set; }
     }
 
-    public enum ToolbarStyle { Flat, FlatToolbar, Ribbon }
+    /// <summary>Flat and FlatToolbar name the one flat style (image left of the text).</summary>
+    public enum ToolbarStyle { Flat, FlatToolbar = Flat, Ribbon }
 }

@@ -15,7 +15,8 @@ namespace System.Windows.Controls.Extension;
 /// Marks a model property as a DataGrid column. Header is a resource key such as "{HeaderSize}";
 /// Format is a binding StringFormat ("N0", "{0:F1}", "yyyy/MM/dd"); Type picks a special cell:
 /// typeof(ProgressBar) for a percentage bar, typeof(Color) for a cell painted with the property's
-/// brush, whose tooltip is the property named by Tooltip.
+/// brush, whose tooltip is the property named by Tooltip; that text, not the brush, sorts and
+/// exports the column, which has no text to sort or export without it.
 /// </summary>
 [AttributeUsage(AttributeTargets.Property)]
 public class DataGridExtensionAttribute : Attribute
@@ -87,7 +88,7 @@ public static class DataGridExtension
             }
             column.Header = Properties.GetString(attr.Header);
             column.Width = double.IsNaN(attr.Width) ? DataGridLength.Auto : new DataGridLength(attr.Width);
-            column.SortMemberPath = attr.SortingPath ?? prop.Name;
+            column.SortMemberPath = attr.SortingPath ?? (attr.Type == typeof(Color) ? attr.Tooltip : prop.Name);
             column.IsReadOnly = true;
             grid.Columns.Add(column);
             if (attr.DisplayIndex >= 0)
@@ -192,7 +193,7 @@ public static class DataGridExtension
         }
         foreach (var item in grid.Items)
         {
-            yield return columns.Select(c => item.GetType().GetProperty(c.SortMemberPath)?.GetValue(item)).ToArray();
+            yield return columns.Select(c => item.GetType().GetProperty(c.SortMemberPath ?? "")?.GetValue(item)).ToArray();
         }
     }
 

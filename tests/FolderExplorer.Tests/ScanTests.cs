@@ -232,7 +232,7 @@ public class UiThreadScanTests : IDisposable
 
         var owner = typeof(ThreadSafeObservableCollection<>).Assembly.GetType("System.Collections.Generic.CollectionOwner").GetField("Context", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
         var before = owner.GetValue(null);
-        using var ui = new MessageLoop();
+        var ui = new MessageLoop();
         owner.SetValue(null, ui);
         try
         {
@@ -256,8 +256,8 @@ public class UiThreadScanTests : IDisposable
         }
     }
 
-    /// <summary>A thread that runs what is posted to it, one at a time, as a window's message loop does.</summary>
-    private sealed class MessageLoop : SynchronizationContext, IDisposable
+    /// <summary>A background thread that runs what is posted to it, one at a time, as a window's message loop does.</summary>
+    private sealed class MessageLoop : SynchronizationContext
     {
         private readonly System.Collections.Concurrent.BlockingCollection<Action> queue = new();
         private readonly Thread thread;
@@ -296,7 +296,5 @@ public class UiThreadScanTests : IDisposable
             }, null);
             return result.Task;
         }
-
-        public void Dispose() => queue.CompleteAdding();
     }
 }

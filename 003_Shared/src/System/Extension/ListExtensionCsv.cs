@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 
 
 namespace System.Extension
@@ -96,7 +97,7 @@ namespace System.Extension
 
                     if (prop.PropertyType == typeof(string))
                     {
-                        sw.Write($"\"{v}\"");
+                        sw.Write($"\"{v?.ToString().Replace("\"", "\"\"")}\"");
                     }
                     else
                     {
@@ -107,6 +108,7 @@ namespace System.Extension
                 sw.WriteLine();
                 sw.Flush();
             }
+            sw.Flush();
             return stream.Length;
         }
 
@@ -204,7 +206,9 @@ namespace System.Extension
                 string line = sr.ReadLine();
                 if (line == null || string.IsNullOrEmpty(line)) { break; }
 
-                columns = line.Replace("\"", "").Split(',');
+                // A quoted field may hold commas, and "" stands for one quote.
+                columns = Regex.Matches(line, "(?<=^|,)(?:\"((?:[^\"]|\"\")*)\"|([^,]*))")
+                    .Select(m => m.Groups[1].Success ? m.Groups[1].Value.Replace("\"\"", "\"") : m.Groups[2].Value).ToArray();
 
                 var t = Activator.CreateInstance(typeof(T));
 
@@ -235,7 +239,11 @@ namespace System.Extension
                     }
                     else
                     {
-                        obj = int.Parse(columns[columnIndex]);
+                        // Other types convert by their own type; an empty field gives null to a nullable one.
+                        var type = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
+                        obj = type != prop.PropertyType && columns[columnIndex].Length == 0 ? null
+                            : type == typeof(DateTimeOffset) ? DateTimeOffset.Parse(columns[columnIndex])
+                            : Convert.ChangeType(columns[columnIndex], type);
                     }
 
                     prop.SetValue(t, obj, null);

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace System.Extension
@@ -17,14 +18,12 @@ namespace System.Extension
         /// <returns>json文字列</returns>
         public static string Serialize(this object obj)
         {
-
-            JsonConvert.DefaultSettings = () => new JsonSerializerSettings
+            var settings = new JsonSerializerSettings
             {
                 TypeNameHandling = TypeNameHandling.All
             };
 
-
-            return JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented);
+            return JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented, settings);
         }
 
         /// <summary>
@@ -35,12 +34,12 @@ namespace System.Extension
         /// <param name="file">ファイル名</param>
         public static void SaveEx<T>(this T obj, string file)
         {
-            JsonConvert.DefaultSettings = () => new JsonSerializerSettings
+            var settings = new JsonSerializerSettings
             {
                 TypeNameHandling = TypeNameHandling.All
             };
 
-            var json = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented);
+            var json = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented, settings);
             var stream = new StreamWriter(file, false, Encoding.Unicode);
 
             stream.Write(json);
@@ -55,11 +54,11 @@ namespace System.Extension
         /// <param name="file">ファイル名</param>
         public static void Save<T>(this T obj, string file)
         {
-            JsonConvert.DefaultSettings = () => new JsonSerializerSettings
+            var settings = new JsonSerializerSettings
             {
                 TypeNameHandling = TypeNameHandling.Auto
             };
-            var json = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented);
+            var json = JsonConvert.SerializeObject(obj, Newtonsoft.Json.Formatting.Indented, settings);
             var stream = new StreamWriter(file, false, Encoding.Unicode);
             stream.Write(json);
 
@@ -73,9 +72,10 @@ namespace System.Extension
         /// <returns> オブジェクト</returns>
         public static object? Load(string strobject)
         {
-            JsonConvert.DefaultSettings = () => new JsonSerializerSettings
+            var settings = new JsonSerializerSettings
             {
-                TypeNameHandling = TypeNameHandling.All
+                TypeNameHandling = TypeNameHandling.All,
+                SerializationBinder = new ProgramTypesBinder()
             };
 
             if (File.Exists(strobject))
@@ -84,7 +84,7 @@ namespace System.Extension
                 strobject = stream.ReadToEnd();
                 stream.Close();
                 stream.Dispose();
-                return JsonConvert.DeserializeObject(strobject);
+                return JsonConvert.DeserializeObject(strobject, settings);
             }
             return null;
         }
@@ -115,6 +115,25 @@ namespace System.Extension
             List<MemberPair> memberPairT)
         {
             return ObjectExtensionXlsx.ImportFromExcelFile<T>(obj, filename, sheet, memberPairT);
+        }
+
+        /// <summary>
+        /// Binds a type name from a file only to a type of the program's own folder, a value type or
+        /// string of the base library, or a list or array of those, so a file names no other type.
+        /// </summary>
+        private sealed class ProgramTypesBinder : Newtonsoft.Json.Serialization.DefaultSerializationBinder
+        {
+            public override Type BindToType(string? assemblyName, string typeName)
+            {
+                var type = base.BindToType(assemblyName, typeName);
+                return IsAllowed(type) ? type : throw new JsonSerializationException($"Type '{typeName}' is not allowed.");
+            }
+
+            private static bool IsAllowed(Type type) =>
+                type.IsArray ? IsAllowed(type.GetElementType()!) :
+                type.IsGenericType && type.Namespace == "System.Collections.Generic" ? type.GetGenericArguments().All(IsAllowed) :
+                type.Assembly == typeof(object).Assembly ? type.IsValueType || type == typeof(string) :
+                Path.GetDirectoryName(type.Assembly.Location) == Path.GetDirectoryName(AppContext.BaseDirectory);
         }
     }
 }

@@ -80,8 +80,13 @@ namespace System.Extension
                             }
 
                             var prop = typeof(T).GetProperty(members.Destination);
+                            var type = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
 
-                            if (prop.PropertyType == typeof(DateTimeOffset) && (v is string))
+                            if (type != typeof(string) && string.IsNullOrWhiteSpace(v as string))
+                            {
+                                // A blank cell leaves the property at its default (null for a nullable type).
+                            }
+                            else if (type == typeof(DateTimeOffset) && (v is string))
                             {
                                 string s = (v as string);
                                 // 日本固有のJ時間は無し(0900)
@@ -103,7 +108,7 @@ namespace System.Extension
                             }
                             else
                             {
-                                prop.SetValue(p, Convert.ChangeType(v, prop.PropertyType));
+                                prop.SetValue(p, Convert.ChangeType(v, type));
                             }
                         }
 

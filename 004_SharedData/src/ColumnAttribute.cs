@@ -84,14 +84,12 @@ namespace Shared.Data
                         return null;
                     }
                 case DbType.SQL:
-                    if (this.DataType == typeof(int) ||
-                        this.DataType == typeof(Int64) ||
-                        this.DataType == typeof(int) ||
-                        this.DataType == typeof(Int64))
+                    if (this.DataType == typeof(int))
                     {
                         return "int";
                     }
-                    else if (this.DataType == typeof(ulong) ||
+                    else if (this.DataType == typeof(Int64) ||
+                        this.DataType == typeof(ulong) ||
                         this.DataType == typeof(UInt32) ||
                         this.DataType == typeof(UInt64))
                     {
@@ -121,11 +119,11 @@ namespace Shared.Data
                         {
                             if(this.Length == -1)
                             {
-                                return "nvarchar[max]";
+                                return "nvarchar(max)";
                             }
                             else
                             {
-                                return string.Format("nvarchar[{0}]", this.Length);
+                                return string.Format("nvarchar({0})", this.Length);
                             }
                             
                         }
@@ -138,11 +136,11 @@ namespace Shared.Data
                         {
                             if(this.Length == -1)
                             {
-                                return "nvarchar[max]";
+                                return "nvarchar(max)";
                             }
                             else
                             {
-                                return string.Format("nvarchar[{0}]", this.Length);
+                                return string.Format("nvarchar({0})", this.Length);
                             }
                             
                         }
@@ -154,11 +152,11 @@ namespace Shared.Data
                         {
                             if (this.Length == -1)
                             {
-                                return "varbinary[max]";
+                                return "varbinary(max)";
                             }
                             else
                             {
-                                return string.Format("varbinary[{0}]", this.Length);
+                                return string.Format("varbinary({0})", this.Length);
                             }
                         }
                         

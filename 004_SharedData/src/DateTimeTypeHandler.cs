@@ -36,9 +36,7 @@ namespace Shared.Data
 
         public override void SetValue(IDbDataParameter parameter, DateTime? value)
         {
-            
-            DateTime dt = value.Value;
-            parameter.Value = dt;
+            parameter.Value = value.HasValue ? value.Value : DBNull.Value;
         }
 
         bool TryGetDateTime(object value, out DateTime dateTimeValue)

@@ -89,9 +89,9 @@ namespace Shared.Data
             // get types
             foreach (MemberInfo m in mis.Where(f => f.MemberType == MemberTypes.Property))
             {
-                ColumnAttribute att = (type.GetProperty(m.Name)).GetCustomAttribute(typeof(ColumnAttribute)) as ColumnAttribute;
-                DescriptionAttribute des = type.GetProperty(m.Name).GetCustomAttribute(typeof(DescriptionAttribute)) as DescriptionAttribute;
-                IndexAttribute idx = type.GetProperty(m.Name).GetCustomAttribute(typeof(IndexAttribute)) as IndexAttribute;
+                ColumnAttribute att = (((PropertyInfo)m)).GetCustomAttribute(typeof(ColumnAttribute)) as ColumnAttribute;
+                DescriptionAttribute des = ((PropertyInfo)m).GetCustomAttribute(typeof(DescriptionAttribute)) as DescriptionAttribute;
+                IndexAttribute idx = ((PropertyInfo)m).GetCustomAttribute(typeof(IndexAttribute)) as IndexAttribute;
                 if (att!=null || des!=null || idx!=null)
                 {
                     _schema.Columns.Add(
@@ -100,7 +100,7 @@ namespace Shared.Data
                         Column = att,
                         Index = idx,
                         Description = des,
-                        Property = type.GetProperty(m.Name)
+                        Property = ((PropertyInfo)m)
                     }
                   );
                 }
@@ -285,7 +285,7 @@ namespace Shared.Data
                         }
                         else
                         {
-                            _stb.Append($"'{col?.Property.GetValue(obj)?.ToString().Replace("'", "''")}'");
+                            _stb.Append(col?.Property.GetValue(obj) is object v ? $"'{v.ToString().Replace("'", "''")}'" : "NULL");
                         }
 
                     }
@@ -347,7 +347,7 @@ namespace Shared.Data
                                 }
                                 else
                                 {
-                                    _stb.Append($"{col.Column.Name} = '{col?.Property.GetValue(obj)?.ToString().Replace("'", "''")}'");
+                                    _stb.Append($"{col.Column.Name} = " + (col?.Property.GetValue(obj) is object v ? $"'{v.ToString().Replace("'", "''")}'" : "NULL"));
                                 }
                             }
                         }

@@ -14,6 +14,9 @@ public class Person
     public string Name { get; set; }
     [Column(Name = "Born", DataType = typeof(DateTime))]
     public DateTime Born { get; set; }
+    [Column(Name = "Left", DataType = typeof(DateTime?), CanBeNull = true)]
+    public DateTime? Left { get; set; }
+    private int Visits { get; set; }
 }
 
 public class SQLiteTests
@@ -31,6 +34,7 @@ public class SQLiteTests
 
             var born = new DateTime(1990, 5, 17, 8, 30, 15).AddTicks(1329935);
             db.Insert(new Person { Name = "Ann", Born = born });
+            Assert.Null(db.Select<Person>(" = 1").Single().Left);
             db.InsertRange(new object[] { new Person { Name = "Bob", Born = born.AddDays(1) }, new Person { Name = "Cid", Born = born.AddDays(2) } });
             Assert.Equal(3, db.Select<Person>().Count());
 
@@ -55,5 +59,14 @@ public class SQLiteTests
             Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
             File.Delete(file);
         }
+    }
+
+    [Fact]
+    public void SqlTextWritesNullsAndSqlServerTypes()
+    {
+        Assert.EndsWith("VALUES ('Ann','',NULL)", SqlHelper.BuildInsertQuery(typeof(Person), true, new Person { Name = "Ann" }).Replace(new DateTime().ToString(), ""));
+        Assert.Contains("Name = NULL", SqlHelper.BuildUpdateQuery(typeof(Person), false, true, new Person()));
+        Assert.Equal("bigint", new ColumnAttribute { DataType = typeof(long) }.Schema(Shared.Data.DbType.SQL));
+        Assert.Equal("nvarchar(20)", new ColumnAttribute { DataType = typeof(string), Length = 20 }.Schema(Shared.Data.DbType.SQL));
     }
 }

@@ -48,9 +48,8 @@ namespace Shared.Data.SQLite
             var results = _sqliteConnection.Query(sql).AsList();
         }
 
-        private object lockInsert = new object();
-        private object lockUpdate = new object();
-        private object lockSelectStr = new object();
+        // One lock for every command, since the one connection serves one command at a time.
+        private readonly object lockConnection = new object();
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Execute(string query)
         {
@@ -140,12 +139,17 @@ namespace Shared.Data.SQLite
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public bool IsExist<tc>(object obj, DbTransaction transaction = null)
-            => Select<tc>(obj, null).Any();
+        {
+            lock (lockConnection)
+            {
+                return Query<tc>(SqlHelper.BuildSelectQuery(typeof(tc), false, isSimpleFilter: false, obj), obj, transaction).Any();
+            }
+        }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void UpdateOrInsert<tc>(object obj, DbTransaction transaction = null)
         {
-            if (Select<tc>(obj, null).Any())
+            if (IsExist<tc>(obj, transaction))
             {
                 Update(obj, transaction);
             }
@@ -158,14 +162,17 @@ namespace Shared.Data.SQLite
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Insert(object obj, DbTransaction transaction = null)
         {
-            var query = SqlHelper.BuildInsertQuery(obj.GetType());
-            _sqliteConnection.Execute(query, obj, transaction);
+            lock (lockConnection)
+            {
+                var query = SqlHelper.BuildInsertQuery(obj.GetType());
+                _sqliteConnection.Execute(query, obj, transaction);
+            }
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void InsertRange(IEnumerable<object> objects, DbTransaction transaction = null)
         {
-            lock (lockInsert)
+            lock (lockConnection)
             {
                 string query = SqlHelper.BuildInsertQuery(objects.First().GetType());
 
@@ -179,7 +186,7 @@ namespace Shared.Data.SQLite
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Update(object obj, string condition, DbTransaction transaction = null)
         {
-            lock (lockUpdate)
+            lock (lockConnection)
             {
                 string query = SqlHelper.BuildUpdateQuery(obj.GetType(), true, false);
                 if (!string.IsNullOrWhiteSpace(condition))
@@ -193,7 +200,7 @@ namespace Shared.Data.SQLite
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Update(object obj, DbTransaction transaction = null)
         {
-            lock (lockUpdate)
+            lock (lockConnection)
             {
                 string query = SqlHelper.BuildUpdateQuery(obj.GetType(), true, true, obj);
                 _sqliteConnection.Execute(query, obj, transaction);
@@ -203,7 +210,7 @@ namespace Shared.Data.SQLite
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public IEnumerable<tc> Select<tc>(string condition = null, string table = null)
         {
-            lock (lockSelectStr)
+            lock (lockConnection)
             {
                 string query = SqlHelper.BuildSelectQuery(typeof(tc), isSimpleFilter: true);
                 if (!string.IsNullOrWhiteSpace(condition))
@@ -219,7 +226,7 @@ namespace Shared.Data.SQLite
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public IEnumerable<tc> Select<tc>(object obj, string table = null)
         {
-            lock (lockSelectStr)
+            lock (lockConnection)
             {
                 string query = SqlHelper.BuildSelectQuery(typeof(tc), false, isSimpleFilter: false, obj);
 
@@ -231,13 +238,16 @@ namespace Shared.Data.SQLite
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public int Delete<tc>(string condition = null, DbTransaction transaction = null)
         {
-            string query = SqlHelper.BuildDeleteQuery(typeof(tc));
-            if (!string.IsNullOrWhiteSpace(condition))
+            lock (lockConnection)
             {
-                query += condition;
-            }
+                string query = SqlHelper.BuildDeleteQuery(typeof(tc));
+                if (!string.IsNullOrWhiteSpace(condition))
+                {
+                    query += condition;
+                }
 
-            return _sqliteConnection.Execute(query, transaction: transaction);
+                return _sqliteConnection.Execute(query, transaction: transaction);
+            }
         }
     }
 }

@@ -25,11 +25,8 @@ namespace Shared.Data.SQL
         private Dictionary<string, QueryPair> dicSelectStrQuery = new Dictionary<string, QueryPair>();
         private Dictionary<string, QueryPair> dicDeleteQuery = new Dictionary<string, QueryPair>();
 
-        private object lockInsert = new object();
-        private object lockUpdate = new object();
-        private object lockSelectObj = new object();
-        private object lockSelectStr = new object();
-        private object lockDelete = new object();
+        // One lock for every command, since the one connection serves one command at a time.
+        private readonly object lockConnection = new object();
       
 
         public SQL(string server, string initialcatalogue)
@@ -58,7 +55,7 @@ namespace Shared.Data.SQL
         }
         public void GetTables()
         {
-            const string sql = "SELECT name FROM sqlite_master WHERE type = 'table'ORDER BY 1";
+            const string sql = "SELECT name FROM sys.tables ORDER BY 1";
             _SqlConnection.Query(sql).AsList();
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -110,7 +107,7 @@ namespace Shared.Data.SQL
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void CompactDatabase()
         {
-            using (var c = new SqlCommand("VACUUM", _SqlConnection))
+            using (var c = new SqlCommand("DBCC SHRINKDATABASE(0)", _SqlConnection))
             {
                 c.ExecuteNonQuery();
             }
@@ -119,7 +116,7 @@ namespace Shared.Data.SQL
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void RebuildIndex()
         {
-            using (var c = new SqlCommand("REINDEX", _SqlConnection))
+            using (var c = new SqlCommand("DECLARE @sql nvarchar(max) = N''; SELECT @sql += N'ALTER INDEX ALL ON ' + QUOTENAME(SCHEMA_NAME(schema_id)) + N'.' + QUOTENAME(name) + N' REBUILD;' FROM sys.tables; EXEC sp_executesql @sql;", _SqlConnection))
             {
                 c.ExecuteNonQuery();
             }
@@ -140,7 +137,7 @@ namespace Shared.Data.SQL
         {
             TableAttribute attribute = (TableAttribute)type.GetCustomAttribute(typeof(TableAttribute));
             return _SqlConnection.Query(
-                "SELECT name FROM sqlite_master WHERE type = 'table' AND name = @name;",
+                "SELECT name FROM sys.tables WHERE name = @name;",
                 new { name = attribute.Name }
                 ).AsList().Count == 1;
         }
@@ -148,13 +145,16 @@ namespace Shared.Data.SQL
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public bool IsExist<tc>(object obj, DbTransaction transaction = null)
         {
-            return Select<tc>(obj, null).Any();
+            lock (lockConnection)
+            {
+                return _SqlConnection.Query<tc>(SqlHelper.BuildSelectQuery(typeof(tc), false, false, obj), obj, transaction).Any();
+            }
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void UpdateOrInsert<tc>(object obj, DbTransaction transaction = null)
         {
-            if (Select<tc>(obj).Any())
+            if (IsExist<tc>(obj, transaction))
             {
                 Update(obj, transaction);
             }
@@ -166,14 +166,16 @@ namespace Shared.Data.SQL
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Insert(object obj, DbTransaction transaction = null)
         {
-            var query = SqlHelper.BuildInsertQuery(obj.GetType());
-            _SqlConnection.Execute(query, obj, transaction);
-
+            lock (lockConnection)
+            {
+                var query = SqlHelper.BuildInsertQuery(obj.GetType());
+                _SqlConnection.Execute(query, obj, transaction);
+            }
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void InsertRange(IEnumerable<object> objects, DbTransaction transaction = null)
         {
-            lock (lockInsert)
+            lock (lockConnection)
             { 
                 var query = SqlHelper.BuildInsertQuery(objects.First().GetType());
                 if(objects.Count() == 1)
@@ -189,7 +191,7 @@ namespace Shared.Data.SQL
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Update(object obj, string condition, DbTransaction transaction = null)
         {
-            lock (lockUpdate)
+            lock (lockConnection)
             { 
                 var query = SqlHelper.BuildUpdateQuery(obj.GetType(), true, false);
                 if (!string.IsNullOrWhiteSpace(condition))
@@ -202,7 +204,7 @@ namespace Shared.Data.SQL
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public void Update(object obj, DbTransaction transaction = null)
         {
-            lock (lockUpdate)
+            lock (lockConnection)
             { 
                 var query = SqlHelper.BuildUpdateQuery(obj.GetType(),true, true, obj);
                 _SqlConnection.Execute(query, obj, transaction);
@@ -211,7 +213,7 @@ namespace Shared.Data.SQL
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public IEnumerable<tc> Select<tc>(string condition = null, string table = null)
         {
-            lock (lockSelectStr)
+            lock (lockConnection)
             { 
                 var query = SqlHelper.BuildSelectQuery(typeof(tc), false, true);
                 if (!string.IsNullOrWhiteSpace(condition))
@@ -224,7 +226,7 @@ namespace Shared.Data.SQL
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public IEnumerable<tc> Select<tc>(object obj,string table = null)
         {
-            lock (lockSelectStr)
+            lock (lockConnection)
             { 
                 var query = SqlHelper.BuildSelectQuery(typeof(tc), false, false, obj);
                 return _SqlConnection.Query<tc>(query, obj);
@@ -233,12 +235,15 @@ namespace Shared.Data.SQL
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public int Delete<tc>(string condition = null, DbTransaction transaction = null)
         {
-            var query = SqlHelper.BuildDeleteQuery(typeof(tc));
-            if (!string.IsNullOrWhiteSpace(condition))
+            lock (lockConnection)
             {
-                query += condition;
+                var query = SqlHelper.BuildDeleteQuery(typeof(tc));
+                if (!string.IsNullOrWhiteSpace(condition))
+                {
+                    query += condition;
+                }
+                return _SqlConnection.Execute(query, null, transaction);
             }
-            return _SqlConnection.Execute(query, null, transaction);
         }
 
 

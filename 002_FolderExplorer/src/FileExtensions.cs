@@ -41,8 +41,8 @@ namespace FolderExplorer
         /// </summary>
         private static void LoadList()
         {
-            // Loads only once, while the list is empty. This check runs outside lockObject, so two
-            // first calls can both load the list.
+            // Loads only once, while the list is empty. The caller holds lockObject, so two first
+            // calls cannot both load the list.
             if (AppNameList.Count == 0)
             {
                 Stream? stream;
@@ -106,11 +106,11 @@ namespace FolderExplorer
             // like the keys in the CSV.
             string ss = extension.ToLower();
 
-            //リストに空のとき
-            LoadList();
-
             lock (lockObject)
             {
+                //リストに空のとき
+                LoadList();
+
                 //リストにあるとき
                 if (AppNameList.ContainsKey(ss))
                 {
@@ -193,8 +193,8 @@ namespace FolderExplorer
                         }
                     }
 
-                    // When OpenWithProgids has values, the loop over them replaces any description
-                    // found above. When it exists with no values, the method returns "" without
+                    // When OpenWithProgids has values, the first one that has a description replaces
+                    // any description found above. When it exists with no values, the method returns "" without
                     // the later fallbacks.
                     using (var appCommand1 = appCommand.OpenSubKey("OpenWithProgids"))
                     {
@@ -208,9 +208,10 @@ namespace FolderExplorer
 
                             foreach (var name in appNameArray)
                             {
-                                ss = ReadDefaultValue(name)!;
-                                if (!string.IsNullOrEmpty(ss))
+                                var description = ReadDefaultValue(name);
+                                if (!string.IsNullOrEmpty(description))
                                 {
+                                    ss = description;
                                     break;
                                 }
                             }

@@ -229,12 +229,16 @@ namespace FolderExplorer
         /// <summary>
         /// 파일에 저장하기
         /// </summary>
-        public void Save(string filename, ThreadSafeObservableCollection<FolderNode> nodes)
+        public bool Save(string filename, ThreadSafeObservableCollection<FolderNode> nodes)
         {
             DatabaseFileName = filename;
-            OpenDatabase(true);
+            if (OpenDatabase(true) == false)
+            {
+                return false;
+            }
 
             SaveNode(nodes);
+            return true;
         }
 
         /// <summary>
@@ -246,6 +250,8 @@ namespace FolderExplorer
             var localVersion = Directories.ApplicationVersion.Split('.')[1];
             var appVersion = baseVersion + "." + localVersion;
 
+            // Collections of an earlier Open or Save are closed before new ones are made.
+            Close();
             FileCollection = new SQLiteCollection<Model.FileItemModel>();
             ErrorFileCollection = new SQLiteCollection<Model.FileErrorItemModel>();
             FolderCollection = new SQLiteCollection<FolderItemModel>();
@@ -340,6 +346,7 @@ namespace FolderExplorer
                     FileListByLastWriteDateCollection.IsTableExist() == false ||
                     FileListByTypeCollection.IsTableExist() == false)
             {
+                Close();
                 return false;
             }
 
@@ -571,9 +578,11 @@ namespace FolderExplorer
                 }
             }
 
-            // This assumes the lowest ID is a root. It throws ArgumentOutOfRangeException when the
-            // folder table is empty.
-            nodeIndexList.Values[0].FolderFullName = nodeIndexList.Values[0].FolderName;
+            // This assumes the lowest ID is a root. A file saved with no folders has none.
+            if (nodeIndexList.Count > 0)
+            {
+                nodeIndexList.Values[0].FolderFullName = nodeIndexList.Values[0].FolderName;
+            }
             next = 0;
             // Full paths are built in ascending ID order, so a parent's path must already be set.
             // That holds only when each parent's ID is lower than its child's, which is the order

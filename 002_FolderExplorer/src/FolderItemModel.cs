@@ -127,10 +127,10 @@ namespace FolderExplorer {
                 if ( _updatestatus != value ) {
                     _updatestatus = value;
                     // Status and StatusTooltip have no setters and are computed from this field,
-                    // so the grid only redraws them when change is raised here; StatusTooltip is
-                    // not raised, so a bound tooltip may keep its old text.
+                    // so the grid only redraws them when change is raised here.
                     this.RaisePropertyChanged( nameof( UpdateStatus ) );
                     this.RaisePropertyChanged( nameof( Status ) );
+                    this.RaisePropertyChanged( nameof( StatusTooltip ) );
                 }
             }
         }
@@ -323,6 +323,7 @@ namespace FolderExplorer {
                 if ( _Attributes != value ) {
                     _Attributes = value;
                     this.RaisePropertyChanged( nameof( Attributes ) );
+                    this.RaisePropertyChanged( nameof( AttributesName ) );
                 }
             }
         }

@@ -391,7 +391,8 @@ namespace FolderExplorer
 
 						// Bitwise & with the options
 						toupdate = toupdate & (FileUpdatedElement)GlobalOptions.Options.CompareElements;
-						if (toupdate != FileUpdatedElement.None)
+						// A file marked Deleted that is back takes the recovery path even when nothing differs.
+						if (toupdate != FileUpdatedElement.None || Files[i].UpdateStatus == UpdateStatus.Deleted)
 						{
 							if (Files[i].UpdateStatus == UpdateStatus.Deleted)
 							{
@@ -649,8 +650,20 @@ namespace FolderExplorer
 
 							Files.Add(item);
 						} 
-						catch(Exception)
+						catch(Exception ex)
 						{
+							// A file that cannot be read is listed as an error file rather than dropped silently.
+							AddErrorFile(new FileErrorItemModel()
+							{
+								ErrorDescription = ex.Message,
+								FileName = file.FullName,
+								Attributes = file.Attributes,
+								CreationTime = file.CreationTime,
+								LastAccessTime = file.LastAccessTime,
+								LastWriteTime = file.LastWriteTime,
+								FileSize = file.Length,
+								Date = DateTime.Now,
+							});
 						}
 						status |= UpdateStatus.Added;
 					}

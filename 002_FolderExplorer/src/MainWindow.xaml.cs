@@ -1066,13 +1066,21 @@ namespace FolderExplorer
 
                     // Saving runs on a pool thread. While folderDatabase reports IsSaving,
                     // CanExecute disables every toolbar command.
-                    var task = new Task(() => { folderDatabase.Save(filename, RootFolderNode); });
+                    var task = new Task<bool>(() => folderDatabase.Save(filename, RootFolderNode));
                     task.Start();
-                    await task;
 
-                    DataFileName = filename;
-                    IsDataUpdated = false;
-                    UpdateApplicationTitle();
+                    if (await task)
+                    {
+                        DataFileName = filename;
+                        IsDataUpdated = false;
+                        UpdateApplicationTitle();
+                    }
+                    else
+                    {
+                        // The file could not be replaced, e.g. it is read-only or in use.
+                        _ = MessageBox.Show(Properties.Resources.MessageFileOrFolderNotAccessible, Properties.Resources.MessageErrorTitle,
+                            MessageBoxButton.OK, MessageBoxImage.Error);
+                    }
 
                     textBlockProgressLabel.Visibility = Visibility.Hidden;
                     progressStatus.Visibility = Visibility.Hidden;
@@ -1635,10 +1643,12 @@ namespace FolderExplorer
                 {
                     using (folderDatabase)
                     {
-                        folderDatabase.Save(Parameter.SaveDataPath, RootFolderNode);
+                        if (folderDatabase.Save(Parameter.SaveDataPath, RootFolderNode))
+                        {
+                            DataFileName = Parameter.SaveDataPath;
+                            IsDataUpdated = false;
+                        }
                     }
-                    DataFileName = Parameter.SaveDataPath;
-                    IsDataUpdated = false;
                     Parameter.SaveDataPath = null;
                     UpdateApplicationTitle();
                 }
@@ -1826,8 +1836,8 @@ namespace FolderExplorer
 
         private void Window_Closing(object sender, CancelEventArgs e)
         {
-            // Closing is refused while a scan runs or data is loading.
-            if (parseFolder.IsRunning() || folderDatabase.IsLoading)
+            // Closing is refused while a scan runs or data is loading or saving.
+            if (parseFolder.IsRunning() || folderDatabase.IsLoading || folderDatabase.IsSaving)
             {
                 MessageBox.Show(Properties.Resources.IsRunning, Properties.Resources.IsRunningTitle,
                 MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -2478,20 +2488,30 @@ namespace FolderExplorer
                                 // Directory.Delete without the recursive flag throws IOException
                                 // unless the folder is empty. Paths that no longer exist are
                                 // skipped by the Exists checks.
-                                foreach (var p in conditions.PathList)
+                                // A file that is read-only or in use, or a folder that is not
+                                // empty, stops the deletion with a message instead of a crash.
+                                try
                                 {
-                                    if (File.Exists(p))
+                                    foreach (var p in conditions.PathList)
                                     {
-                                        File.Delete(p);
+                                        if (File.Exists(p))
+                                        {
+                                            File.Delete(p);
+                                        }
+                                    }
+
+                                    foreach (var p in conditions.PathList)
+                                    {
+                                        if (Directory.Exists(p))
+                                        {
+                                            Directory.Delete(p);
+                                        }
                                     }
                                 }
-
-                                foreach (var p in conditions.PathList)
+                                catch (Exception ex)
                                 {
-                                    if (Directory.Exists(p))
-                                    {
-                                        Directory.Delete(p);
-                                    }
+                                    _ = MessageBox.Show(ex.Message, Properties.Resources.MessageErrorTitle,
+                                        MessageBoxButton.OK, MessageBoxImage.Error);
                                 }
 
                                 break;
@@ -2777,20 +2797,30 @@ namespace FolderExplorer
                                     break;
                                 }
 
-                                foreach (var p in conditions.PathList)
+                                // A file that is read-only or in use, or a folder that is not
+                                // empty, stops the deletion with a message instead of a crash.
+                                try
                                 {
-                                    if (File.Exists(p))
+                                    foreach (var p in conditions.PathList)
                                     {
-                                        File.Delete(p);
+                                        if (File.Exists(p))
+                                        {
+                                            File.Delete(p);
+                                        }
+                                    }
+
+                                    foreach (var p in conditions.PathList)
+                                    {
+                                        if (Directory.Exists(p))
+                                        {
+                                            Directory.Delete(p);
+                                        }
                                     }
                                 }
-
-                                foreach (var p in conditions.PathList)
+                                catch (Exception ex)
                                 {
-                                    if (Directory.Exists(p))
-                                    {
-                                        Directory.Delete(p);
-                                    }
+                                    _ = MessageBox.Show(ex.Message, Properties.Resources.MessageErrorTitle,
+                                        MessageBoxButton.OK, MessageBoxImage.Error);
                                 }
 
                                 break;

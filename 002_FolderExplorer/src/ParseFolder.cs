@@ -163,7 +163,7 @@ namespace FolderExplorer
             folder.FolderFolderCount = 1;
             if (Directory.GetDirectories(path).Length == 0)
             {
-                folder.UpdateFiles();
+                await folder.UpdateFiles();
             }
             else
             {
@@ -378,6 +378,7 @@ namespace FolderExplorer
             // Holds the children to scan next, keyed by full path. SortedList.Add throws on a
             // duplicate key.
             SortedList<string, FolderNode> listFolders = new(new StrCompare());
+            try
             {
                 Interlocked.Increment(ref CallsktackCount);
 
@@ -428,6 +429,7 @@ namespace FolderExplorer
                                 childNode.CreationTime = folder.CreationTime;
                                 childNode.UpdateStatus = UpdateStatus.Added;
                                 await childNode.UpdateFiles(fDiffCheck);
+                                // Counted here once; the loop over the children below passes it by.
                                 Interlocked.Increment(ref _UpdatedTotalFolderCount);
                                 Interlocked.Add(ref _UpdatedTotalFolderSize, childNode.SizeInFolder);
                                 Interlocked.Add(ref _UpdatedTotalFileCount, childNode.Files.Count);
@@ -475,7 +477,8 @@ namespace FolderExplorer
                         }
                     }
                     // A child that is no longer on disk is marked Deleted along with its whole
-                    // subtree. Children still present add their figures to the Updated* totals.
+                    // subtree. Children still present add their figures to the Updated* totals,
+                    // except one just found in this pass (Added and not yet parsed), counted above.
                     foreach (FolderNode isn in node.Children)
                     {
                         if (cancellationToken.IsCancellationRequested)
@@ -490,7 +493,7 @@ namespace FolderExplorer
                             isn.UpdateStatus = UpdateStatus.Deleted;
                             UpdateChildNodeUpdateStatus(isn, UpdateStatus.Deleted);
                         }
-                        else
+                        else if (isn.UpdateStatus != UpdateStatus.Added || isn.IsParsed)
                         {
                             Interlocked.Increment(ref _UpdatedTotalFolderCount);
                             Interlocked.Add(ref _UpdatedTotalFolderSize, isn.SizeInFolder);
@@ -568,6 +571,9 @@ namespace FolderExplorer
                         var task = threadPool.RunTask(() =>
                         {
                             ExplorerFolderAsync(item.Key, item.Value, fDiffCheck);
+                            // The child has counted itself by now, so the count taken for it below
+                            // is given back.
+                            Interlocked.Decrement(ref CallsktackCount);
                             return;
                         }) ;
                         // RunTask returns null when every slot is busy, and the child is then
@@ -575,6 +581,9 @@ namespace FolderExplorer
                         // size.
                         if (task != null)
                         {
+                            // Counted before the start, so the counter cannot reach zero while the
+                            // queued child has not yet begun.
+                            Interlocked.Increment(ref CallsktackCount);
                             task.Start();
                         }
                         else
@@ -583,6 +592,13 @@ namespace FolderExplorer
                         }
                     }
                 }
+                Interlocked.Decrement(ref CallsktackCount);
+            }
+            catch (Exception ec)
+            {
+                // A folder that cannot be read, or whose files fail to update, is logged and still
+                // gives back its count, so the run completes.
+                Logging.WriteException(ec);
                 Interlocked.Decrement(ref CallsktackCount);
             }
 

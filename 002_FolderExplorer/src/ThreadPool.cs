@@ -69,7 +69,7 @@ namespace FolderExplorer
                         tasks[i].GetAwaiter().OnCompleted(() =>
                         {
                             Interlocked.Decrement(ref threadcount);
-                            this.RaisePropertyChanged("MaxThreadCount");
+                            this.RaisePropertyChanged("ThreadCount");
                         });
                         return tasks[i];
                     }

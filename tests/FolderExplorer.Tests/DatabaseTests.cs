@@ -53,6 +53,18 @@ public class DatabaseTests : IDisposable
         foreach (var (b, a) in before.Zip(after)) Assert.Equal(Describe(b), Describe(a));
         Assert.Equal(root, loaded[0].FolderFullName);
         Assert.Equal(Path.Combine(root, "sub", "deep"), after.Last().FolderFullName.Replace('\\', Path.DirectorySeparatorChar));
+
+        // A file saved with no tree opens as an empty tree.
+        using (var saving = new FolderDatabase())
+        {
+            Assert.True(saving.Save(file, new ThreadSafeObservableCollection<FolderNode>()));
+        }
+        var none = new ThreadSafeObservableCollection<FolderNode>();
+        using (var opening = new FolderDatabase())
+        {
+            Assert.True(opening.Open(file, none));
+        }
+        Assert.Empty(none);
     }
 
     private static IEnumerable<FolderNode> Flatten(FolderNode node)

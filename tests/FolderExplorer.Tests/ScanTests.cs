@@ -113,7 +113,7 @@ public class ScanTests : IDisposable
         var node = (await Scan(parser, root))[0];
 
         Write("a.txt", 160, Day2);                      // changed: +60, moves to Day2
-        File.Delete(Path.Combine(root, "b.csv"));      // deleted: -50
+        File.Move(Path.Combine(root, "b.csv"), root + ".csv");   // deleted: -50
         Write("new.txt", 5);                            // added: +5
         Directory.Delete(Path.Combine(root, "empty"));
         Write(Path.Combine("added", "e.txt"), 9);
@@ -134,8 +134,35 @@ public class ScanTests : IDisposable
             Assert.Equal((0L, 0L), (node.FileTypeList[".csv"].FileCount, node.FileTypeList[".csv"].TotalFileSize));
             Assert.Equal((2L, 167L), (node.FilesByLastWrite[Day2.ToDateLong()].FileCount, node.FilesByLastWrite[Day2.ToDateLong()].TotalFileSize));
             Assert.Equal((3L, 44L), (node.FilesByLastWrite[Day1.ToDateLong()].FileCount, node.FilesByLastWrite[Day1.ToDateLong()].TotalFileSize));
+            Assert.Equal((4L, 211L), (parser.UpdatedTotalFolderCount, parser.UpdatedTotalFolderSize));
         }
         Assert.Equal(UpdateStatus.Added, Child(node, "added").UpdateStatus);
+
+        // b.csv comes back unchanged: it is counted again.
+        File.Move(root + ".csv", Path.Combine(root, "b.csv"));
+        await parser.Update(node);
+        Assert.NotEqual(UpdateStatus.Deleted, node.Files.Single(f => f.FileName == "b.csv").UpdateStatus);
+        Assert.Equal((261L, 6L), (node.FolderSize, node.FolderFileCount));
+        Assert.Equal((1L, 50L), (node.FileTypeList[".csv"].FileCount, node.FileTypeList[".csv"].TotalFileSize));
+    }
+
+    [Fact]
+    public async Task AFileThatCannotBeReadIsAnErrorFileAndTheRescanStillCompletes()
+    {
+        MakeTree();
+        GlobalOptions.Options.HashArgorithm = HashMethod.MD5;
+        var parser = new ParseFolder();
+        using (new FileStream(Path.Combine(root, "b.csv"), FileMode.Open, FileAccess.Read, FileShare.None))
+        {
+            var node = (await Scan(parser, root))[0];
+            Assert.Equal(Path.Combine(root, "b.csv"), Assert.Single(node.ErrorFiles).FileName);
+
+            var c = Write(Path.Combine("sub", "c.txt"), 31);
+            using (new FileStream(c, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                await parser.Update(node).WaitAsync(TimeSpan.FromSeconds(30));
+            }
+        }
     }
 
     [Fact]

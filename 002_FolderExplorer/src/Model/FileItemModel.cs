@@ -297,11 +297,13 @@ namespace FolderExplorer.Model
                 {
                     _Attributes = value;
                     RaisePropertyChanged(@"Attributes");
+                    RaisePropertyChanged(@"AttributesName");
                 }
             }
         }
         /// <summary>
-        /// Display-only, with no column of its own; it is rebuilt from Attributes on each read.
+        /// Display-only, with no column of its own; it is rebuilt from Attributes on each read, and
+        /// the Attributes setter raises its change.
         /// </summary>
         [DataGridExtension(Header = @"{HeaderAttributes}", Width = 60)]
         [DisplayName(@"ファイル属性")]

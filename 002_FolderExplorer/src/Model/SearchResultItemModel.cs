@@ -201,6 +201,7 @@ public class SearchResultItemModel : BindableObject
             {
                 _Attributes = value;
                 RaisePropertyChanged();
+                RaisePropertyChanged(nameof(AttributesName));
             }
         }
     }

@@ -74,7 +74,7 @@ public static class Colors
     /// </summary>
     public static class Flat
     {
-        public static Color Turquoise => (Color)ColorConverter.ConvertFromString("#FFDFD991");
+        public static Color Turquoise => (Color)ColorConverter.ConvertFromString("#1abc9c");
 
         public static Color Emerland => (Color)ColorConverter.ConvertFromString("#2ecc71");
 
@@ -86,7 +86,7 @@ public static class Colors
 
         public static Color Greensea => (Color)ColorConverter.ConvertFromString("#16a085");
 
-        public static Color Nephritis => (Color)ColorConverter.ConvertFromString("#27ea60");
+        public static Color Nephritis => (Color)ColorConverter.ConvertFromString("#27ae60");
 
         public static Color Belizehole => (Color)ColorConverter.ConvertFromString("#2980b9");
 

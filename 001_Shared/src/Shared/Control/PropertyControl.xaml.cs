@@ -344,8 +344,8 @@ public partial class PropertyControl : UserControl
         {
             if (((PropertyInfo)member).CanRead && ((PropertyInfo)member).CanWrite)
             {
-                PropertyExtensionAttribute controlAttr = ItemSource.GetType().GetProperty(member.Name).GetCustomAttribute(typeof(PropertyExtensionAttribute)) as PropertyExtensionAttribute;
-                System.ComponentModel.DescriptionAttribute descriptionAttr = ItemSource.GetType().GetProperty(member.Name).GetCustomAttribute(typeof(System.ComponentModel.DescriptionAttribute)) as System.ComponentModel.DescriptionAttribute;
+                PropertyExtensionAttribute controlAttr = member.GetCustomAttribute(typeof(PropertyExtensionAttribute)) as PropertyExtensionAttribute;
+                System.ComponentModel.DescriptionAttribute descriptionAttr = member.GetCustomAttribute(typeof(System.ComponentModel.DescriptionAttribute)) as System.ComponentModel.DescriptionAttribute;
 
                 if (controlAttr != null && !controlAttr.IsHidden)
                 {
@@ -631,7 +631,14 @@ public partial class PropertyControl : UserControl
 
                                     itemContainer = BuildGridItem(header, textbox, controlAttr);
                                     /// Put into control
-                                    gridProperties.Children.Add(itemContainer);
+                                    if (groupContainer != null)
+                                    {
+                                        groupContainer.Children.Add(itemContainer);
+                                    }
+                                    else
+                                    {
+                                        gridProperties.Children.Add(itemContainer);
+                                    }
                                     Grid.SetColumn(itemContainer, 1);
                                     Grid.SetRow(itemContainer, groupContainer == null ? currentRowNo : groupItemNo);
 
@@ -640,7 +647,7 @@ public partial class PropertyControl : UserControl
 
                                 case "Nullable`1":
                                     textbox = new();
-                                    textbox.Text = ((double?)ItemSource.GetType().GetProperty(member.Name).GetValue(ItemSource)).ToString();
+                                    textbox.Text = ItemSource.GetType().GetProperty(member.Name).GetValue(ItemSource)?.ToString();
 
                                     if (groupContainer != null)
                                     {
@@ -829,7 +836,7 @@ public partial class PropertyControl : UserControl
                                         Header = Properties.GetString(type.GetCustomAttribute<EnumExtensionAttribute>().Name)
                                     };
 
-                                    enumGroupBox.Content = panel;
+                                    enumGroupBox.Content = (UIElement)panel ?? wrapPanel;
 
                                     if (groupContainer != null)
                                     {

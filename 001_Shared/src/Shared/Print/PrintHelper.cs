@@ -42,7 +42,8 @@ namespace Shared.Print
         {
             try
             {
-                _PrinterSettings = new System.Drawing.Printing.PrinterSettings();
+                // No printer is chosen yet; a new PrinterSettings would name the system default.
+                _PrinterSettings = null;
                 PrintFormats = null;
                 _printDialog = new PrintDialog();
             }
@@ -57,8 +58,8 @@ namespace Shared.Print
         }
 
         /// <summary>
-        /// True only once a printer name has been chosen; a fresh PrinterSettings object does not
-        /// count as configured.
+        /// True only once a printer has been chosen or found by name; a fresh helper, or a name that
+        /// matches no queue, leaves it unset.
         /// </summary>
         public bool IsConfigured
         {
@@ -172,7 +173,7 @@ namespace Shared.Print
                 }
                 else
                 {
-                    _PrinterSettings.PrinterName = null;
+                    _PrinterSettings = null;
                     _printDialog.PrintQueue = null;
                 }
             }

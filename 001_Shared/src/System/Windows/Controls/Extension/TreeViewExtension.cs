@@ -52,9 +52,10 @@ public static class TreeViewExtension
             {
                 TreeViewItem subContainer;
                 // In a virtualizing panel, ContainerFromIndex returns null for items that are not
-                // realized, and those are skipped below.
+                // realized, so the index is brought into view first.
                 if (virtualizingPanel != null)
                 {
+                    virtualizingPanel.BringIntoView(i);
                     subContainer = (TreeViewItem)container.ItemContainerGenerator.ContainerFromIndex(i);
                 }
                 else

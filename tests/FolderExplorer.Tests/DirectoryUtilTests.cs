@@ -1,3 +1,4 @@
+using System.Text;
 using Shared.Windows;
 using Xunit;
 
@@ -32,5 +33,27 @@ public class DirectoryUtilTests
             Assert.True((dir.Attributes & FileAttributes.Directory) != 0);
         }
         finally { Directory.Delete(root, true); }
+    }
+}
+
+public class ShortCutTests
+{
+    [Fact]
+    public void TargetIsReadFromTheLinkInfoAfterTheIdList()
+    {
+        var path = Encoding.ASCII.GetBytes(@"C:\Tools\app.exe");
+        var header = new byte[0x4C];
+        BitConverter.GetBytes(0x4C).CopyTo(header, 0);
+        BitConverter.GetBytes(3).CopyTo(header, 0x14);   // HasLinkTargetIDList | HasLinkInfo
+        var idList = new byte[] { 4, 0, 0x22, 0x22, 0, 0 };
+        var info = new List<int> { 0x2D + path.Length, 0x1C, 1, 0x1C, 0x2C, 0, 0x2C + path.Length + 1, 0x10, 3, 0, 0x10 }
+            .SelectMany(BitConverter.GetBytes).Concat(path).Concat(new byte[] { 0, 0 });
+        var lnk = Path.GetTempFileName();
+        try
+        {
+            File.WriteAllBytes(lnk, header.Concat(idList).Concat(info).ToArray());
+            Assert.Equal(@"C:\Tools\app.exe", Shared.Windows.Win32.ShortCut.ResolveShortcutTarget(lnk));
+        }
+        finally { File.Delete(lnk); }
     }
 }

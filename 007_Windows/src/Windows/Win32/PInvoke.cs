@@ -86,9 +86,8 @@ namespace Windows.Win32
     [global::System.Runtime.Versioning.SupportedOSPlatformAttribute("windows5.0")]
     public static global::Windows.Win32.CloseWindowStationSafeHandle GetProcessWindowStation_SafeHandle()
     {
-        // The wrapper is created with ownsHandle true, so disposing it calls CloseWindowStation on
-        // the process's own station handle.
-        return new global::Windows.Win32.CloseWindowStationSafeHandle((nint)PInvoke.GetProcessWindowStation(), true);
+        // The process's own station handle must never be closed, so the wrapper does not own it.
+        return new global::Windows.Win32.CloseWindowStationSafeHandle((nint)PInvoke.GetProcessWindowStation(), false);
     }
 
     [global::System.Runtime.Versioning.SupportedOSPlatformAttribute("windows5.0")]
@@ -146,9 +145,9 @@ namespace Windows.Win32
     [global::System.Runtime.Versioning.SupportedOSPlatformAttribute("windows5.0")]
     public static global::Windows.Win32.CloseDesktopSafeHandle GetThreadDesktop_SafeHandle(uint dwThreadId)
     {
-        // Marked as owned, so disposing the result closes the thread's desktop handle; callers
-        // must not dispose it while the handle is still needed elsewhere.
-        return new global::Windows.Win32.CloseDesktopSafeHandle((nint)PInvoke.GetThreadDesktop(dwThreadId), true);
+        // The thread's desktop handle belongs to the thread, so the wrapper does not own it and
+        // disposing it closes nothing.
+        return new global::Windows.Win32.CloseDesktopSafeHandle((nint)PInvoke.GetThreadDesktop(dwThreadId), false);
     }
 
     [global::System.Runtime.Versioning.SupportedOSPlatformAttribute("windows5.0")]

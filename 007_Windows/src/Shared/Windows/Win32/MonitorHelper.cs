@@ -8,8 +8,8 @@ using System.Threading;
 namespace Shared.Windows.Win32
 {
     /// <summary>
-    /// Shares one static monitor list across all instances; the display-change subscription is made
-    /// by the first instance and dropped when the count returns to zero.
+    /// Shares one static monitor list across all instances, filled anew by the first live instance;
+    /// each instance subscribes to display changes for its own event and drops that when disposed.
     /// </summary>
     public class MonitorHelper:IDisposable
     {
@@ -29,11 +29,12 @@ namespace Shared.Windows.Win32
                 {
                     if (monitorInfos == null)
                         monitorInfos = new List<MonitorInfoWithHandle>();
-                    // MonitorEnum appends to the static list, so it must exist before enumeration
-                    // starts.
+                    // MonitorEnum appends to the static list, so it must exist, and be emptied of
+                    // an earlier generation's monitors, before enumeration starts.
+                    monitorInfos.Clear();
                     User32.EnumDisplayMonitors(IntPtr.Zero, IntPtr.Zero, MonitorEnum, IntPtr.Zero);
-                    SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
                 }
+                SystemEvents.DisplaySettingsChanged += SystemEvents_DisplaySettingsChanged;
                 Interlocked.Increment(ref objectCount);
             }
         }
@@ -41,15 +42,11 @@ namespace Shared.Windows.Win32
         
         public void Dispose()
         {
-            // The count is decremented before taking the lock, so the zero check inside sees this
-            // instance already gone.
+            // Each instance drops its own subscription.
             Interlocked.Decrement(ref objectCount);
             lock (monitorLock)
             {
-                if (objectCount == 0)
-                {
-                    SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
-                }
+                SystemEvents.DisplaySettingsChanged -= SystemEvents_DisplaySettingsChanged;
             }
         }
         /// <summary>

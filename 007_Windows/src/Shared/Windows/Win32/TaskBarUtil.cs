@@ -239,8 +239,9 @@ namespace Shared.Windows.Win32
         {
             // Casting to short keeps the sign, so coordinates on monitors left of or above the
             // primary come out negative.
-            short x = (short)(lParam.ToInt32() & 0xFFFF);  // Horizontal position (low-order word)
-            int y = ((short)((lParam.ToInt32() >> 16) & 0xFFFF));   // Vertical position (high-order word)
+            // Read as 64 bits, since a negative coordinate can put lParam past the int range.
+            short x = (short)(lParam.ToInt64() & 0xFFFF);  // Horizontal position (low-order word)
+            int y = ((short)((lParam.ToInt64() >> 16) & 0xFFFF));   // Vertical position (high-order word)
 
             return new Point(x, y);
         }
@@ -321,8 +322,8 @@ namespace Shared.Windows.Win32
 
         }
         /// <summary>
-        /// Reads a null-terminated path at a fixed offset in the .lnk file; any read error gives
-        /// null.
+        /// Reads the local base path from the .lnk file's LinkInfo, found after the header and the
+        /// optional ID list; a file without LinkInfo, or any read error, gives null.
         /// </summary>
         internal static string? TryResolveShortcutTarget(string shortcutPath)
         {
@@ -332,14 +333,21 @@ namespace Shared.Windows.Win32
                 using (FileStream fs = new FileStream(shortcutPath, FileMode.Open, FileAccess.Read))
                 using (BinaryReader reader = new BinaryReader(fs))
                 {
-                    // Seek to the offset where the path is typically located (0x4C)
+                    // LinkFlags sit at 0x14 in the 0x4C-byte header
+                    fs.Seek(0x14, SeekOrigin.Begin);
+                    uint flags = reader.ReadUInt32();
+
+                    // HasLinkTargetIDList (1): a size-prefixed ID list follows the header
                     fs.Seek(0x4C, SeekOrigin.Begin);
+                    if ((flags & 1) != 0)
+                        fs.Seek(reader.ReadUInt16(), SeekOrigin.Current);
 
-                    // Read the flags (optional, can help validate the structure)
-                    reader.ReadInt32();
-
-                    // Move to the start of the path string (starts at 0x64)
-                    fs.Seek(0x64, SeekOrigin.Begin);
+                    // HasLinkInfo (2): LocalBasePathOffset is the fifth field of LinkInfo
+                    if ((flags & 2) == 0)
+                        return null;
+                    long linkInfo = fs.Position;
+                    fs.Seek(linkInfo + 16, SeekOrigin.Begin);
+                    fs.Seek(linkInfo + reader.ReadUInt32(), SeekOrigin.Begin);
 
                     // Initialize a StringBuilder to construct the path
                     StringBuilder sb = new StringBuilder();
@@ -523,7 +531,7 @@ namespace Shared.Windows.Win32
             if (data.uEdge == Shell32.ABE_LEFT || data.uEdge == Shell32.ABE_RIGHT)
             {
                 data.rc.Top = monitor.Top;
-                data.rc.Bottom = (int)currentSize.Height;
+                data.rc.Bottom = monitor.Bottom;
                 if (data.uEdge == Shell32.ABE_LEFT)
                 {
                     data.rc.Left = monitor.Left;

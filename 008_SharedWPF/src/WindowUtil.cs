@@ -110,19 +110,9 @@ namespace Shared.WPF
             var index_n = 0;
             foreach (var item in _monitorInfos)
             {
-                if (rc.Left >= item.MonitorInfo.rcMonitor.Left)
-                {
-                    break;
-                }
-                if (rc.Top >= item.MonitorInfo.rcMonitor.Top)
-                {
-                    break;
-                }
-                if (rc.Right <= item.MonitorInfo.rcMonitor.Right)
-                {
-                    break;
-                }
-                if (rc.Bottom <= item.MonitorInfo.rcMonitor.Bottom)
+                // The first monitor that holds the whole rectangle is the one.
+                if (rc.Left >= item.MonitorInfo.rcMonitor.Left && rc.Top >= item.MonitorInfo.rcMonitor.Top &&
+                    rc.Right <= item.MonitorInfo.rcMonitor.Right && rc.Bottom <= item.MonitorInfo.rcMonitor.Bottom)
                 {
                     break;
                 }
@@ -220,12 +210,15 @@ namespace Shared.WPF
                         ((ThreePaneControl)sender).ImportPosition(_propertyModel?.HolizontalPaneControlPositions);
                     }
                 }
-                // The saved options replace the passed ones only when the caller supplied non-null
-                // options.
-                if (_propertyModelEx != null)
+                // Saved options, when there are any, are copied into the caller's own non-null
+                // options, so the caller's later changes are the ones saved at close.
+                if (_propertyModelEx != null && File.Exists(_propertyFileEx))
                 {
                     string text = File.ReadAllText(_propertyFileEx);
-                    _propertyModelEx = JsonSerializer.Deserialize<dynamic>(text);
+                    object options = _propertyModelEx;
+                    var saved = JsonSerializer.Deserialize(text, options.GetType());
+                    foreach (var p in options.GetType().GetProperties().Where(p => p.CanRead && p.CanWrite))
+                        p.SetValue(options, p.GetValue(saved));
                 }
             }
         }

@@ -100,10 +100,12 @@ namespace Shared.WPF.Controls
             // The parameters are swapped, which sorts by LastUpdate in descending order, newest
             // first.
             _items.Sort((b, a) => a.LastUpdate.CompareTo(b.LastUpdate));
-            while (Items.Count > _max)
+            while (_items.Count > _max)
             {
-                _items.RemoveAt(Items.Count - 1);
+                _items.RemoveAt(_items.Count - 1);
             }
+            // The list raises no change notices, so the view is refreshed to drop removed entries.
+            Items.Refresh();
         }
 
         /// <summary>

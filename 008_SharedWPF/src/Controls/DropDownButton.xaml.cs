@@ -88,9 +88,14 @@ public partial class DropDownButton : UserControl, INotifyPropertyChanged
         }
         set
         {
-            // Only the field changes. The toggle keeps its XAML menu, which alone has the open and
-            // close handlers, while SetDropDownMenu and the toggle fill and open the new one.
+            // The new menu gets the open and close handlers the XAML menu has, so the toggle
+            // follows it; SetDropDownMenu and the toggle fill and open the new one.
             this.contextMenu = value;
+            if (value != null)
+            {
+                value.Opened += cm_Opened;
+                value.Closed += cm_Closed;
+            }
         }
     }
 

@@ -125,11 +125,14 @@ namespace Shared.WPF.Controls
                         break;
                     case PaneStyle.Middle2:
                         // The first removal shifts later columns down by one, so the second call
-                        // removes what was column 4. The middle grid is then left with four
+                        // removes what was column 4. The middle grid is then left with three
                         // columns, and the splitter position properties index that smaller set
-                        // from here on.
-                        gridMiddlePane.ColumnDefinitions.RemoveAt(2);
-                        gridMiddlePane.ColumnDefinitions.RemoveAt(3);
+                        // from here on; setting Middle2 again removes nothing more.
+                        if (gridMiddlePane.ColumnDefinitions.Count == 5)
+                        {
+                            gridMiddlePane.ColumnDefinitions.RemoveAt(2);
+                            gridMiddlePane.ColumnDefinitions.RemoveAt(3);
+                        }
 
                         // Hidden, unlike Collapsed, still reserves layout space for the element.
                         gridUpperPane.Visibility = Visibility.Hidden;
@@ -306,6 +309,7 @@ namespace Shared.WPF.Controls
             bool flag = false;
 
             borderToolbar.Visibility = Visibility.Visible;
+            gridToolbar.Visibility = Visibility.Visible;
             toolBar.Visibility = Visibility.Hidden;
             gridToolbar.Children.Clear();
             gridToolbar.ColumnDefinitions.Clear();
@@ -470,9 +474,11 @@ namespace Shared.WPF.Controls
         {
             int ColumnCount = 0;
 
+            borderToolbar.Visibility = Visibility.Visible;
             gridToolbar.Visibility = Visibility.Visible;
             toolBar.Visibility = Visibility.Hidden;
             gridToolbar.Children.Clear();
+            gridToolbar.ColumnDefinitions.Clear();
             // All buttons go in row 0, one auto-sized column each.
             foreach (var item in toolbarItems)
             {

@@ -49,9 +49,10 @@ namespace Shared.WPF.Controls
         {
             get
             {
-                // This is the live laid-out width. It is 0 before layout runs, so exporting at
-                // that point gives zeros.
-                return this.gridSubPane.ColumnDefinitions[0].ActualWidth;
+                // A pixel width just set is read back as set; otherwise this is the laid-out width,
+                // which is 0 before layout runs, so exporting at that point gives zeros.
+                var column = this.gridSubPane.ColumnDefinitions[0];
+                return column.Width.IsAbsolute ? column.Width.Value : column.ActualWidth;
             }
             set
             {
@@ -67,7 +68,8 @@ namespace Shared.WPF.Controls
         {
             get
             {
-                return this.gridMainPane.ColumnDefinitions[0].ActualWidth;
+                var column = this.gridMainPane.ColumnDefinitions[0];
+                return column.Width.IsAbsolute ? column.Width.Value : column.ActualWidth;
             }
             set
             {
@@ -81,7 +83,7 @@ namespace Shared.WPF.Controls
         /// <summary>
         /// Keeps both splitters inside the visible width. Example: with ActualWidth 400 and the
         /// right splitter at 420, the splitter is clamped to 390. The first position from before
-        /// any clamping is saved and then restored once the width allows it again.
+        /// any clamping is saved and then restored once the width allows it again, and only then.
         /// </summary>
         private void gridPane_SizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -95,7 +97,7 @@ namespace Shared.WPF.Controls
                 }
                 this.RightVerticalSplitterPos = this.control.ActualWidth - 10;
             }
-            else if (WIDTH_CENTER.HasValue)
+            else if (WIDTH_CENTER.HasValue && WIDTH_CENTER.Value <= this.control.ActualWidth - 10)
             {
                 this.RightVerticalSplitterPos = WIDTH_CENTER.Value;
                 WIDTH_CENTER = null;
@@ -111,7 +113,7 @@ namespace Shared.WPF.Controls
                 }
                 this.LeftVerticalSplitterPos = this.RightVerticalSplitterPos - WIDTH_MIN_LEFT;
             }
-            else if (WIDTH_LEFT.HasValue)
+            else if (WIDTH_LEFT.HasValue && WIDTH_LEFT.Value <= this.RightVerticalSplitterPos - WIDTH_MIN_LEFT)
             {
                 this.LeftVerticalSplitterPos = WIDTH_LEFT.Value;
                 WIDTH_LEFT = null;
@@ -119,7 +121,7 @@ namespace Shared.WPF.Controls
 
             // Caps the main first column so that dragging the right splitter cannot push it past
             // the control edge.
-            this.gridMainPane.ColumnDefinitions[0].MaxWidth = control.ActualWidth - 10;
+            this.gridMainPane.ColumnDefinitions[0].MaxWidth = Math.Max(0, control.ActualWidth - 10);
         }
 
         public double[] ExportPosition()

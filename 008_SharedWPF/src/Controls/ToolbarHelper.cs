@@ -250,6 +250,7 @@ namespace Shared.WPF.Controls
          if (BaseGrid != null)
          {
             // Children, columns and rows are all rebuilt, so column indexes start again at 0.
+            BaseGrid.Visibility = Visibility.Visible;
             BaseGrid.Children.Clear();
             BaseGrid.ColumnDefinitions.Clear();
             BaseGrid.RowDefinitions.Clear();
@@ -467,8 +468,8 @@ namespace Shared.WPF.Controls
                DropDownButton ddb;
                Image image = new Image();
 
-               // Only the flat plain button tolerates a missing Image. The drop-down and ribbon
-               // branches pass Image straight to BitmapImage.
+               // An item without an Image gets no picture, here and in the drop-down and ribbon
+               // branches.
                if (t?.Image != null)
                {
                   image.Source = new BitmapImage(t.Image);
@@ -483,7 +484,7 @@ namespace Shared.WPF.Controls
                   ddb = new DropDownButton();
                   ddb.Height = Height;
                   ddb.Width = Width;
-                  ddb.Icon = new BitmapImage(t.Image);
+                  ddb.Icon = t.Image == null ? null : new BitmapImage(t.Image);
                   ddb.Title = t.Title;
                   ddb.Margin = new Thickness(4, 0, 0, 0);
                   if (t.Command != null)
@@ -574,7 +575,7 @@ namespace Shared.WPF.Controls
                TextBlock txt = new TextBlock();
 
                Image image = new Image();
-               image.Source = new BitmapImage(t.Image);
+               image.Source = t.Image == null ? null : new BitmapImage(t.Image);
                image.HorizontalAlignment = HorizontalAlignment.Center;
                imageviewbox.Child = image;
                imageviewbox.Width = ImageWidth;

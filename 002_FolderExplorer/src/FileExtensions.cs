@@ -193,9 +193,9 @@ namespace FolderExplorer
                         }
                     }
 
-                    // When OpenWithProgids has values, the first one that has a description replaces
-                    // any description found above. When it exists with no values, the method returns "" without
-                    // the later fallbacks.
+                    // When OpenWithProgids has values, the first one that has a description
+                    // replaces any description found above. When it exists with no values, the
+                    // method returns "" without the later fallbacks.
                     using (var appCommand1 = appCommand.OpenSubKey("OpenWithProgids"))
                     {
                         if (appCommand1 != null)

@@ -161,14 +161,7 @@ namespace FolderExplorer
             // The root counts itself as one folder, and AddFolderFolderCount later adds its
             // subfolders.
             folder.FolderFolderCount = 1;
-            if (Directory.GetDirectories(path).Length == 0)
-            {
-                await folder.UpdateFiles();
-            }
-            else
-            {
-                await folder.UpdateFiles();
-            }
+            await folder.UpdateFiles();
 
             CallsktackCount = 0;
             ExplorerFolderMainAsync(folder);

@@ -87,11 +87,11 @@ namespace Shared.Data
             }
             
             // get types
-            foreach (MemberInfo m in mis.Where(f => f.MemberType == MemberTypes.Property))
+            foreach (PropertyInfo m in mis.Where(f => f.MemberType == MemberTypes.Property))
             {
-                ColumnAttribute att = (((PropertyInfo)m)).GetCustomAttribute(typeof(ColumnAttribute)) as ColumnAttribute;
-                DescriptionAttribute des = ((PropertyInfo)m).GetCustomAttribute(typeof(DescriptionAttribute)) as DescriptionAttribute;
-                IndexAttribute idx = ((PropertyInfo)m).GetCustomAttribute(typeof(IndexAttribute)) as IndexAttribute;
+                ColumnAttribute att = m.GetCustomAttribute(typeof(ColumnAttribute)) as ColumnAttribute;
+                DescriptionAttribute des = m.GetCustomAttribute(typeof(DescriptionAttribute)) as DescriptionAttribute;
+                IndexAttribute idx = m.GetCustomAttribute(typeof(IndexAttribute)) as IndexAttribute;
                 if (att!=null || des!=null || idx!=null)
                 {
                     _schema.Columns.Add(
@@ -100,7 +100,7 @@ namespace Shared.Data
                         Column = att,
                         Index = idx,
                         Description = des,
-                        Property = ((PropertyInfo)m)
+                        Property = m
                     }
                   );
                 }

@@ -44,7 +44,6 @@ public static class Colors
     {
         get
         {
-            var assembly = Assembly.GetExecutingAssembly();
             var list = new List<ColorItem>();
             for (byte x = 0; x < 10; x++)
             {

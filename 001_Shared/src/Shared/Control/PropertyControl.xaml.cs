@@ -45,7 +45,7 @@ public partial class PropertyControl : UserControl
 
     #endregion
 
-    #region Stracture Variable
+    #region Structure Variable
 
     /// <summary>
     /// Tag object shared by the byte-array upload/delete buttons and the flag check boxes. It
@@ -109,7 +109,7 @@ public partial class PropertyControl : UserControl
     /// The UI culture is read once, when the control is created. A later culture change doesn't
     /// switch the built-in texts between Japanese and English.
     /// </summary>
-    private bool IsJapanese = Thread.CurrentThread.CurrentUICulture.Name == "ja-JP" ? true : false;
+    private bool IsJapanese = Thread.CurrentThread.CurrentUICulture.Name == "ja-JP";
 
     #endregion
 
@@ -338,7 +338,7 @@ public partial class PropertyControl : UserControl
 
         #endregion
 
-        #region Conponent Creation
+        #region Component Creation
 
         foreach (MemberInfo member in members.Where(f => f.MemberType == MemberTypes.Property))
         {
@@ -350,50 +350,50 @@ public partial class PropertyControl : UserControl
                 if (controlAttr != null && !controlAttr.IsHidden)
                 {
                     /// Get header texts
-                    string headerated;
-                    string commentated;
-                    string tootiptext;
+                    string headerText;
+                    string contentText;
+                    string tooltipText;
                     // When no Header is given, the property name is used as the resource key for
                     // the label.
                     if (!string.IsNullOrEmpty(controlAttr.Header))
                     {
-                        headerated = Properties.GetString(controlAttr.Header);
+                        headerText = Properties.GetString(controlAttr.Header);
                     }
                     else
                     {
-                        headerated = Properties.GetString(member.Name);
+                        headerText = Properties.GetString(member.Name);
                     }
                     TextBlock header = new();
-                    header.Text = headerated + " :";
+                    header.Text = headerText + " :";
                     header.HorizontalAlignment = HorizontalAlignment.Right;
                     header.VerticalAlignment = VerticalAlignment.Top;
 
                     if (!string.IsNullOrEmpty(controlAttr.Content))
                     {
-                        commentated = Properties.GetString(controlAttr.Content);
+                        contentText = Properties.GetString(controlAttr.Content);
                     }
                     else
                     {
-                        commentated = Properties.GetString(member.Name);
+                        contentText = Properties.GetString(member.Name);
                     }
                     // Tooltip source, in order of precedence: the Description attribute, then
                     // Tooltip, then the attribute's Description. If none of these is set, there is
                     // no tooltip.
                     if (descriptionAttr != null && !string.IsNullOrEmpty(descriptionAttr.Description))
                     {
-                        tootiptext = Properties.GetString(descriptionAttr.Description);
+                        tooltipText = Properties.GetString(descriptionAttr.Description);
                     }
                     else if (!string.IsNullOrWhiteSpace(controlAttr?.Tooltip))
                     {
-                        tootiptext = Properties.GetString(controlAttr?.Tooltip);
+                        tooltipText = Properties.GetString(controlAttr?.Tooltip);
                     }
                     else if (!string.IsNullOrWhiteSpace(controlAttr?.Description))
                     {
-                        tootiptext = Properties.GetString(controlAttr?.Description);
+                        tooltipText = Properties.GetString(controlAttr?.Description);
                     }
                     else
                     {
-                        tootiptext = null;
+                        tooltipText = null;
                     }
 
                     // A property that starts a group, without being a member of one, ends any open
@@ -443,7 +443,7 @@ public partial class PropertyControl : UserControl
                             {
                                 groupItemNo = 0;
                                 groupContainer = new();
-                                groupBox = new GroupBox() { Header = Properties.GetString(headerated) };
+                                groupBox = new GroupBox() { Header = Properties.GetString(headerText) };
                                 if (!double.IsNaN(controlAttr.ControlWidth))
                                 {
                                     groupBox.Width = controlAttr.ControlWidth;
@@ -489,7 +489,7 @@ public partial class PropertyControl : UserControl
                             {
                                 case "String":
                                     TextBox textbox = new();
-                                    textbox.ToolTip = Properties.GetString(tootiptext);
+                                    textbox.ToolTip = Properties.GetString(tooltipText);
                                     textbox.Text = (string)ItemSource.GetType().GetProperty(member.Name).GetValue(ItemSource);
 
                                     Grid itemContainer = BuildGridItem(header, textbox, controlAttr);
@@ -511,7 +511,7 @@ public partial class PropertyControl : UserControl
                                 case "Double":
                                     textbox = new();
                                     textbox.PreviewTextInput += TextBox_PreviewDoubleTextInput;
-                                    textbox.ToolTip = Properties.GetString(tootiptext);
+                                    textbox.ToolTip = Properties.GetString(tooltipText);
                                     // The initial text uses the current culture's number format.
                                     // After that, the converter formats the bound value.
                                     textbox.Text = ItemSource.GetType().GetProperty(member.Name).GetValue(ItemSource).ToString();
@@ -566,7 +566,7 @@ public partial class PropertyControl : UserControl
                                     // Both buttons share one container. It holds the reflected
                                     // property and the target object, so upload and delete write
                                     // to the same property.
-                                    Shared.Control.PropertyControl.FlagContainer pcData = new()
+                                    FlagContainer pcData = new()
                                     {
                                         Property = ItemSource.GetType().GetProperty(member.Name),
                                         Container = ItemSource,
@@ -599,7 +599,7 @@ public partial class PropertyControl : UserControl
                                 case "Int64":
                                     textbox = new();
                                     textbox.PreviewTextInput += TextBox_PreviewIntTextInput;
-                                    textbox.ToolTip = Properties.GetString(tootiptext);
+                                    textbox.ToolTip = Properties.GetString(tooltipText);
                                     textbox.Text = Convert.ToInt64(ItemSource.GetType().GetProperty(member.Name).GetValue(ItemSource)).ToString();
                                     // The text box is made 7 px narrower than ControlWidth. For
                                     // example, 100 gives a 93 px box.
@@ -668,8 +668,8 @@ public partial class PropertyControl : UserControl
 
                                 case "Boolean":
                                     CheckBox checkBox = new();
-                                    checkBox.Content = Properties.GetString(commentated);
-                                    checkBox.ToolTip = Properties.GetString(tootiptext);
+                                    checkBox.Content = Properties.GetString(contentText);
+                                    checkBox.ToolTip = Properties.GetString(tooltipText);
                                     checkBox.IsChecked = (bool)(ItemSource.GetType().GetProperty(member.Name).GetValue(ItemSource));
 
                                     itemContainer = BuildGridItem(header, checkBox, controlAttr);

@@ -13,10 +13,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Xps.Packaging;
 using ZXing;
-using Shared.Print;
-
-using DSize = System.Drawing.Size;
-using DSSize = System.Drawing.SizeF;
 
 namespace Shared.Print
 {
@@ -133,7 +129,7 @@ namespace Shared.Print
         /// <summary>
         /// Opens the printer preferences window and blocks until the user closes it.
         /// </summary>
-        public void ShowPrinterDaialog(string printerName)
+        public void ShowPrinterDialog(string printerName)
         {
             try
             {
@@ -297,9 +293,9 @@ namespace Shared.Print
             return mm / 0.254d;
         }
 
-        private double INCH2MM(double mm)
+        private double INCH2MM(double inch)
         {
-            return mm * 0.254d;
+            return inch * 0.254d;
         }
     }
 }

@@ -56,8 +56,8 @@ namespace Shared.Print
 
             // The ticket must give a media size, otherwise reading Width.Value or Height.Value
             // throws.
-            var capabilites = queue.GetPrintCapabilities();
-            this.ImageableArea = capabilites.PageImageableArea;
+            var capabilities = queue.GetPrintCapabilities();
+            this.ImageableArea = capabilities.PageImageableArea;
             this.PageSize = new Size
             {
                 Width = ticket.PageMediaSize.Width.Value,

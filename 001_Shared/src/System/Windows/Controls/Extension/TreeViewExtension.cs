@@ -19,7 +19,7 @@ public static class TreeViewExtension
             }
             // A collapsed item generates no child containers, so it must be expanded before its
             // children can be searched.
-            if (container is TreeViewItem && !((TreeViewItem) container).IsExpanded)
+            if (container is TreeViewItem treeViewItem && !treeViewItem.IsExpanded)
             {
                 container.SetValue(TreeViewItem.IsExpandedProperty, true);
             }
@@ -101,10 +101,10 @@ public static class TreeViewExtension
                     return childItem;
                 }
                 // Enumerate children of the child visual object.
-                var descendent = FindVisualChild<T>(child);
-                if (descendent != null)
+                var descendant = FindVisualChild<T>(child);
+                if (descendant != null)
                 {
-                    return descendent;
+                    return descendant;
                 }
             }
         }

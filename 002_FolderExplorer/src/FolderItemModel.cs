@@ -71,7 +71,7 @@ namespace FolderExplorer {
                     return Brushes.SkyBlue;
                 }
 
-                // Reached only when no known flag is set but the value is not Unknwon, for example
+                // Reached only when no known flag is set but the value is not Same, for example
                 // a number read back from the database that matches no flag.
                 return Brushes.LightSlateGray;
             }
@@ -106,7 +106,7 @@ namespace FolderExplorer {
                     ret += Resources.StatusAdded;
                 }
 
-                // An empty result means no flag matched, which includes Unknwon, so the tooltip is
+                // An empty result means no flag matched, which includes Same, so the tooltip is
                 // never empty.
                 if ( ret.Length == 0 ) {
                     ret = Resources.StatusNA;

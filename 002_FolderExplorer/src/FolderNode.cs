@@ -349,8 +349,7 @@ namespace FolderExplorer
 
 			var files = Shared.Windows.DirectoryUtil.EnumerateFilesData(FolderFullName, "*", SearchOption.TopDirectoryOnly);
 
-			HashMethod hashArg = GlobalOptions.Options.HashArgorithm;
-			switch (hashArg)
+			switch (GlobalOptions.Options.HashArgorithm)
 			{
 				case HashMethod.MD5:
 					hash = new System.Security.Cryptography.MD5CryptoServiceProvider();
@@ -370,23 +369,21 @@ namespace FolderExplorer
 			// pass has been parsed since and is compared like any other.
 			if (fDiffCheck && (UpdateStatus != UpdateStatus.Added || IsParsed))
 			{
-				int i;
-
 				// Keyed by file name so each stored file can be matched in one lookup; matched
 				// entries are removed, leaving only new files after the loop.
-				var filesT = new SortedList<string, FileData>(files.Count(), new AscendingComparer());
+				var filesOnDisk = new SortedList<string, FileData>(files.Count(), new AscendingComparer());
 				foreach (var v in files)
 				{
-					filesT.Add(v.Name, v);
+					filesOnDisk.Add(v.Name, v);
 				}
 
-				for (i = 0; i < Files.Count; i++)
+				for (int i = 0; i < Files.Count; i++)
 				{
-					if (filesT.ContainsKey(Files[i].FileName))
+					if (filesOnDisk.ContainsKey(Files[i].FileName))
 					{
 						// ### Item file found
 						//
-						FileData _file = filesT[Files[i].FileName];
+						FileData _file = filesOnDisk[Files[i].FileName];
 						FileUpdatedElement toupdate = FileItemModel.CompareFileElements(_file, Files[i]);
 
 						// Bitwise & with the options
@@ -417,7 +414,7 @@ namespace FolderExplorer
 								totalsize += _file.Length;
 							}
 
-							// ### File size is updated or file deleted was recovred
+							// ### File size is updated or file deleted was recovered
 							//
 							if (GlobalOptions.Options.HashArgorithm != HashMethod.NA && !string.IsNullOrWhiteSpace(Files[i].HashValue))
 							{
@@ -459,7 +456,7 @@ namespace FolderExplorer
 							Files[i].UpdateStatus = UpdateStatus.Same;
 							Files[i].UpdatedElements = FileUpdatedElement.None;
 						}
-						filesT.Remove(Files[i].FileName);
+						filesOnDisk.Remove(Files[i].FileName);
 					}
 					else
 					{
@@ -478,7 +475,7 @@ namespace FolderExplorer
 
 				// ### Remaining item files are newly found
 				//
-				foreach (FileData file in filesT.Values)
+				foreach (FileData file in filesOnDisk.Values)
 				{
 					FileItemModel item = new FileItemModel();
 
@@ -499,12 +496,12 @@ namespace FolderExplorer
 							};
 							AddErrorFile(error);
 						}
-						int i1 = file.Name.IndexOfAny(GlobalOptions.Options.InvalidCharacterArray);
-						if (i1 != -1)
+						int invalidIndex = file.Name.IndexOfAny(GlobalOptions.Options.InvalidCharacterArray);
+						if (invalidIndex != -1)
 						{
 							FileErrorItemModel error = new FileErrorItemModel()
 							{
-								ErrorDescription = $"{Properties.Resources.LogContainsInvalidCharacter} ({file.Name[i1]})",
+								ErrorDescription = $"{Properties.Resources.LogContainsInvalidCharacter} ({file.Name[invalidIndex]})",
 								FileName = file.FullName,
 								Attributes = file.Attributes,
 								CreationTime = file.CreationTime,
@@ -545,9 +542,9 @@ namespace FolderExplorer
 				// single Interlocked add per scan instead of one per file.
 				SizeInFolder += totalsize;
 				AddFolderSize(totalsize);
-				// filesT now holds only the newly found files, so its count is exactly the number
+				// filesOnDisk now holds only the newly found files, so its count is exactly the number
 				// of files added in this pass.
-				AddFolderFileCount(filesT.Count);
+				AddFolderFileCount(filesOnDisk.Count);
 				RaisePropertyChanged("Files");
 			}
 			else
@@ -583,12 +580,12 @@ namespace FolderExplorer
 									};
 									AddErrorFile(error);
 								}
-								int i1 = file.Name.IndexOfAny(GlobalOptions.Options.InvalidCharacterArray);
-								if (i1 != -1)
+								int invalidIndex = file.Name.IndexOfAny(GlobalOptions.Options.InvalidCharacterArray);
+								if (invalidIndex != -1)
 								{
 									FileErrorItemModel error = new FileErrorItemModel()
 									{
-										ErrorDescription = $"{Properties.Resources.LogContainsInvalidCharacter} ({file.Name[i1]})",
+										ErrorDescription = $"{Properties.Resources.LogContainsInvalidCharacter} ({file.Name[invalidIndex]})",
 										FileName = file.FullName,
 										Attributes = file.Attributes,
 										CreationTime = file.CreationTime,

@@ -32,7 +32,7 @@ namespace FolderExplorer
         /// awaiting them, so ExplorerFolderMainAsync polls this counter until it reaches zero
         /// before it reports completion.
         /// </summary>
-        private long CallsktackCount;
+        private long CallStackCount;
         /// <summary>
         /// Sorts child paths by ordinal order, so the order in which children are queued depends
         /// only on the characters and not on the culture.
@@ -157,13 +157,12 @@ namespace FolderExplorer
             folder.CreationTime = p.CreationTime;
             folder.LastAccessTime = p.LastAccessTime;
             folder.LastWriteTime = p.LastWriteTime;
-            folder.Attributes = p.Attributes;
             // The root counts itself as one folder, and AddFolderFolderCount later adds its
             // subfolders.
             folder.FolderFolderCount = 1;
             await folder.UpdateFiles();
 
-            CallsktackCount = 0;
+            CallStackCount = 0;
             ExplorerFolderMainAsync(folder);
 
             return folder;
@@ -210,7 +209,7 @@ namespace FolderExplorer
             
             await folder.UpdateFiles(true);
 
-            CallsktackCount = 0;
+            CallStackCount = 0;
             await ExplorerFolderMainAsync(folder, true);
             return folder;
         }
@@ -268,7 +267,7 @@ namespace FolderExplorer
             // waits without holding the calling (UI) thread that the workers' collection changes need.
             await threadPool.WaitAll();
 
-            while (CallsktackCount > 0)
+            while (CallStackCount > 0)
             {
                 await Task.Delay(10);
             }
@@ -329,11 +328,11 @@ namespace FolderExplorer
                 return null;
             }
 
-            foreach (FolderNode isd in dirs)
+            foreach (FolderNode dir in dirs)
             {
-                if (isd.FolderName == foldername)
+                if (dir.FolderName == foldername)
                 {
-                    return isd;
+                    return dir;
                 }
             }
             return null;
@@ -348,9 +347,9 @@ namespace FolderExplorer
                 return false;
             }
 
-            foreach (var isd in dirs)
+            foreach (var dir in dirs)
             {
-                if (isd.Name == foldername)
+                if (dir.Name == foldername)
                 {
                     return true;
                 }
@@ -373,16 +372,12 @@ namespace FolderExplorer
             SortedList<string, FolderNode> listFolders = new(new StrCompare());
             try
             {
-                Interlocked.Increment(ref CallsktackCount);
+                Interlocked.Increment(ref CallStackCount);
 
-                IEnumerable<FileData> dirs = null;
+                // The enumeration is read again by the loops below and by Count(), so each pass
+                // can see the disk as it is at that moment.
+                IEnumerable<FileData> dirs = DirectoryUtil.EnumerateDirectoriesData(path);
                 FolderNode? childNode = null;
-
-                {
-                    // The enumeration is read again by the loops below and by Count(), so each
-                    // pass can see the disk as it is at that moment.
-                    dirs = DirectoryUtil.EnumerateDirectoriesData(path);
-                }
 
                 if (fDiffCheck == true)
                 {
@@ -472,26 +467,26 @@ namespace FolderExplorer
                     // A child that is no longer on disk is marked Deleted along with its whole
                     // subtree. Children still present add their figures to the Updated* totals,
                     // except one just found in this pass (Added and not yet parsed), counted above.
-                    foreach (FolderNode isn in node.Children)
+                    foreach (FolderNode child in node.Children)
                     {
                         if (cancellationToken.IsCancellationRequested)
                         {
                             // This return skips the decrement at the end, so the counter is
                             // lowered here to keep it balanced.
-                            Interlocked.Decrement(ref CallsktackCount);
+                            Interlocked.Decrement(ref CallStackCount);
                             return;
                         }
-                        if(FindNode(dirs, isn.FolderName)== false)
+                        if(FindNode(dirs, child.FolderName)== false)
                         {
-                            isn.UpdateStatus = UpdateStatus.Deleted;
-                            UpdateChildNodeUpdateStatus(isn, UpdateStatus.Deleted);
+                            child.UpdateStatus = UpdateStatus.Deleted;
+                            UpdateChildNodeUpdateStatus(child, UpdateStatus.Deleted);
                         }
-                        else if (isn.UpdateStatus != UpdateStatus.Added || isn.IsParsed)
+                        else if (child.UpdateStatus != UpdateStatus.Added || child.IsParsed)
                         {
                             Interlocked.Increment(ref _UpdatedTotalFolderCount);
-                            Interlocked.Add(ref _UpdatedTotalFolderSize, isn.SizeInFolder);
-                            Interlocked.Add(ref _UpdatedTotalFileCount, isn.Files.Count);
-                            Interlocked.Add(ref _UpdatedTotalErrorFileCount, isn.ErrorFileCount);
+                            Interlocked.Add(ref _UpdatedTotalFolderSize, child.SizeInFolder);
+                            Interlocked.Add(ref _UpdatedTotalFileCount, child.Files.Count);
+                            Interlocked.Add(ref _UpdatedTotalErrorFileCount, child.ErrorFileCount);
                         }
 
                     }
@@ -566,7 +561,7 @@ namespace FolderExplorer
                             ExplorerFolderAsync(item.Key, item.Value, fDiffCheck);
                             // The child has counted itself by now, so the count taken for it below
                             // is given back.
-                            Interlocked.Decrement(ref CallsktackCount);
+                            Interlocked.Decrement(ref CallStackCount);
                             return;
                         }) ;
                         // RunTask returns null when every slot is busy, and the child is then
@@ -576,7 +571,7 @@ namespace FolderExplorer
                         {
                             // Counted before the start, so the counter cannot reach zero while the
                             // queued child has not yet begun.
-                            Interlocked.Increment(ref CallsktackCount);
+                            Interlocked.Increment(ref CallStackCount);
                             task.Start();
                         }
                         else
@@ -585,14 +580,14 @@ namespace FolderExplorer
                         }
                     }
                 }
-                Interlocked.Decrement(ref CallsktackCount);
+                Interlocked.Decrement(ref CallStackCount);
             }
             catch (Exception ec)
             {
                 // A folder that cannot be read, or whose files fail to update, is logged and still
                 // gives back its count, so the run completes.
                 Logging.WriteException(ec);
-                Interlocked.Decrement(ref CallsktackCount);
+                Interlocked.Decrement(ref CallStackCount);
             }
 
         }

@@ -51,17 +51,15 @@ namespace FolderExplorer
                 // reservation is undone and the caller gets null.
                 int thread = Interlocked.Increment(ref threadcount);
 
-                int i = 0;
                 if (thread > MaxThreadCount)
                 {
                     Interlocked.Decrement(ref threadcount);
                     return null;
                 }
 
-                i = 0;
-                for (i = 0; i < MaxThreadCount; i++)
+                for (int i = 0; i < MaxThreadCount; i++)
                 {
-                    if (tasks[i] == null || tasks[i].IsCompleted == true)
+                    if (tasks[i] == null || tasks[i].IsCompleted)
                     {
                         // The task is created without starting it, so the caller must call Start.
                         // When it completes, the continuation frees the count.

@@ -312,21 +312,21 @@ namespace FolderExplorer.Model
         {
             get
             {
-                string _strattrib = "";
+                string attributeLetters = "";
 
                 // Letters are added in the fixed order A R S H T C O P, e.g. Archive|Hidden gives
                 // "AH"; unlisted attributes add no letter, and an empty string means none of these
                 // are set.
-                if (_Attributes.HasFlag(FileAttributes.Archive)) { _strattrib += "A"; }
-                if (_Attributes.HasFlag(FileAttributes.ReadOnly)) { _strattrib += "R"; }
-                if (_Attributes.HasFlag(FileAttributes.System)) { _strattrib += "S"; }
-                if (_Attributes.HasFlag(FileAttributes.Hidden)) { _strattrib += "H"; }
-                if (_Attributes.HasFlag(FileAttributes.Temporary)) { _strattrib += "T"; }
-                if (_Attributes.HasFlag(FileAttributes.Compressed)) { _strattrib += "C"; }
-                if (_Attributes.HasFlag(FileAttributes.Offline)) { _strattrib += "O"; }
-                if (_Attributes.HasFlag(FileAttributes.SparseFile)) { _strattrib += "P"; }
+                if (_Attributes.HasFlag(FileAttributes.Archive)) { attributeLetters += "A"; }
+                if (_Attributes.HasFlag(FileAttributes.ReadOnly)) { attributeLetters += "R"; }
+                if (_Attributes.HasFlag(FileAttributes.System)) { attributeLetters += "S"; }
+                if (_Attributes.HasFlag(FileAttributes.Hidden)) { attributeLetters += "H"; }
+                if (_Attributes.HasFlag(FileAttributes.Temporary)) { attributeLetters += "T"; }
+                if (_Attributes.HasFlag(FileAttributes.Compressed)) { attributeLetters += "C"; }
+                if (_Attributes.HasFlag(FileAttributes.Offline)) { attributeLetters += "O"; }
+                if (_Attributes.HasFlag(FileAttributes.SparseFile)) { attributeLetters += "P"; }
 
-                return _strattrib;
+                return attributeLetters;
             }
         }
 
@@ -361,41 +361,41 @@ namespace FolderExplorer.Model
         /// </summary>
         public static FileUpdatedElement CompareFileElements(FileData filedata, FileItemModel file)
         {
-            var _updateelements = FileUpdatedElement.None;
+            var updatedElements = FileUpdatedElement.None;
 
             // Uses a culture-aware, case-sensitive comparison, so a change that only alters letter
             // case still counts as a rename.
             if (String.Compare(filedata.Name, file.FileName, StringComparison.CurrentCulture) != 0)
             {
-                _updateelements = _updateelements | FileUpdatedElement.Name;
+                updatedElements = updatedElements | FileUpdatedElement.Name;
             }
             if (filedata.Attributes != file.Attributes)
             {
-                _updateelements = _updateelements | FileUpdatedElement.Attributes;
+                updatedElements = updatedElements | FileUpdatedElement.Attributes;
             }
             // The stored times are dereferenced with .Value, so a row whose CreationTime,
             // LastAccessTime or LastWriteTime is null throws InvalidOperationException here.
             if (DateTime.Compare(filedata.CreationTime, file.CreationTime.Value) != 0)
             {
-                _updateelements = _updateelements | FileUpdatedElement.CreationTime;
+                updatedElements = updatedElements | FileUpdatedElement.CreationTime;
             }
             // The last access time is compared like the others, so merely reading a file can set
             // LastAccessTime.
             if (DateTime.Compare(filedata.LastAccessTime, file.LastAccessTime.Value) != 0)
             {
-                _updateelements = _updateelements | FileUpdatedElement.LastAccessTime;
+                updatedElements = updatedElements | FileUpdatedElement.LastAccessTime;
             }
             if (DateTime.Compare(filedata.LastWriteTime, file.LastWriteTime.Value) != 0)
             {
-                _updateelements = _updateelements | FileUpdatedElement.LastWriteTime;
+                updatedElements = updatedElements | FileUpdatedElement.LastWriteTime;
             }
             // The Hash flag is never set by this method; it comes only from elsewhere.
             if (filedata.Length != file.FileSize)
             {
-                _updateelements = _updateelements | FileUpdatedElement.Size;
+                updatedElements = updatedElements | FileUpdatedElement.Size;
             }
 
-            return _updateelements;
+            return updatedElements;
         }
         [DataGridExtension(Header = @"{HeaderUpdatedAttributes}", Width = 60)]
         [DisplayName(@"更新された属性")]
@@ -406,17 +406,17 @@ namespace FolderExplorer.Model
             {
                 // Name has no letter here, so a change that is only a rename shows an empty
                 // string.
-                string astr = "";
+                string elementLetters = "";
 
                 // Letter order is fixed at A C L W S H, e.g. LastWriteTime|Size gives "WS".
-                if (_UpdatedElements.HasFlag(FileUpdatedElement.Attributes)) { astr += "A"; }
-                if (_UpdatedElements.HasFlag(FileUpdatedElement.CreationTime)) { astr += "C"; }
-                if (_UpdatedElements.HasFlag(FileUpdatedElement.LastAccessTime)) { astr += "L"; }
-                if (_UpdatedElements.HasFlag(FileUpdatedElement.LastWriteTime)) { astr += "W"; }
-                if (_UpdatedElements.HasFlag(FileUpdatedElement.Size)) { astr += "S"; }
-                if (_UpdatedElements.HasFlag(FileUpdatedElement.Hash)) { astr += "H"; }
+                if (_UpdatedElements.HasFlag(FileUpdatedElement.Attributes)) { elementLetters += "A"; }
+                if (_UpdatedElements.HasFlag(FileUpdatedElement.CreationTime)) { elementLetters += "C"; }
+                if (_UpdatedElements.HasFlag(FileUpdatedElement.LastAccessTime)) { elementLetters += "L"; }
+                if (_UpdatedElements.HasFlag(FileUpdatedElement.LastWriteTime)) { elementLetters += "W"; }
+                if (_UpdatedElements.HasFlag(FileUpdatedElement.Size)) { elementLetters += "S"; }
+                if (_UpdatedElements.HasFlag(FileUpdatedElement.Hash)) { elementLetters += "H"; }
 
-                return astr;
+                return elementLetters;
             }
         }
         private HashMethod _HashArgorithm;

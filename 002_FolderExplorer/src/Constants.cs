@@ -2,8 +2,6 @@ using FolderExplorer.Model;
 using System.Collections.ObjectModel;
 using System.Extension;
 using System.Windows.Controls;
-using System.Windows.Media.Animation;
-using static System.Collections.Specialized.BitVector32;
 
 namespace FolderExplorer
 {

@@ -46,31 +46,28 @@ namespace FolderExplorer
             if (AppNameList.Count == 0)
             {
                 Stream? stream;
-                var assm = Assembly.GetExecutingAssembly();
+                var assembly = Assembly.GetExecutingAssembly();
                 var cultureInfo = Thread.CurrentThread.CurrentCulture;
-                string enListPath = "FolderExplorer.Resources.ExtensionList.csv";
+                string defaultListPath = "FolderExplorer.Resources.ExtensionList.csv";
                 // Looks for the current culture's resource first, e.g. "ExtensionList-ja-jp.csv",
                 // then falls back to the default list. If neither resource exists, the stream
                 // stays null and the reader throws.
                 string listPath = "FolderExplorer.Resources.ExtensionList-" + cultureInfo.ToString().ToLower() + ".csv";
-                //リソースの一覧を問い合わせ
-                var resname=assm.GetManifestResourceNames();
-
                 // マニフェストリソースストリームを取得する
-                stream = assm.GetManifestResourceStream(listPath);
+                stream = assembly.GetManifestResourceStream(listPath);
                 if (stream == null)
                 {
-                    stream = assm.GetManifestResourceStream(enListPath);
+                    stream = assembly.GetManifestResourceStream(defaultListPath);
                 }
 
                 using (StreamReader sr = new StreamReader(stream!))
                 {
-                    char[] spliiter2 = { '\r', '\n' };
+                    char[] lineSeparators = { '\r', '\n' };
                     char[] splitter = { ',' };
 
                     // Splitting on both CR and LN yields empty pieces between them, which the
                     // whitespace check skips.
-                    foreach (var f in sr.ReadToEnd().Split(spliiter2))
+                    foreach (var f in sr.ReadToEnd().Split(lineSeparators))
                     {
                         if (!string.IsNullOrWhiteSpace(f))
                         {
@@ -78,11 +75,11 @@ namespace FolderExplorer
                             // sp[1]. The stored key gets a leading dot, e.g. "txt,Text" becomes
                             // ".txt". When an extension appears twice, the first entry wins.
                             string[] sp = f.Split(splitter);
-                            string sss = "." + sp[0];
+                            string key = "." + sp[0];
 
-                            if (!AppNameList.ContainsKey(sss))
+                            if (!AppNameList.ContainsKey(key))
                             {
-                                AppNameList.Add(sss, sp[1]);
+                                AppNameList.Add(key, sp[1]);
                             }
 
                         }
@@ -104,7 +101,7 @@ namespace FolderExplorer
         {
             // Lower-cased to match the ordinal keys. The extension is expected to include its dot,
             // like the keys in the CSV.
-            string ss = extension.ToLower();
+            string key = extension.ToLower();
 
             lock (lockObject)
             {
@@ -112,9 +109,9 @@ namespace FolderExplorer
                 LoadList();
 
                 //リストにあるとき
-                if (AppNameList.ContainsKey(ss))
+                if (AppNameList.ContainsKey(key))
                 {
-                    return AppNameList[ss];
+                    return AppNameList[key];
                 }
                 else
                 {
@@ -125,7 +122,7 @@ namespace FolderExplorer
                     if (!string.IsNullOrEmpty(extension))
                     {
                         //リストに作成
-                        AppNameList.Add(ss, appname);
+                        AppNameList.Add(key, appname);
                     }
                     return appname;
                 }
@@ -140,11 +137,11 @@ namespace FolderExplorer
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         private static string? ReadDefaultValue(string regKey)
         {
-            using (var rKey = Registry.ClassesRoot.OpenSubKey(regKey, false))
+            using (var key = Registry.ClassesRoot.OpenSubKey(regKey, false))
             {
-                if (rKey is not null)
+                if (key is not null)
                 {
-                    return rKey.GetValue("") as string;
+                    return key.GetValue("") as string;
                 }
 
                 return null;
@@ -166,7 +163,7 @@ namespace FolderExplorer
         /// </remarks>
         public static string GetDescription(string ext)
         {
-            string ss = "";
+            string result = "";
 
             // Strips the dot so that "." + ext and ext + "file" are built from the bare name. For
             // example, ".log" gives ".log" and "logfile". A lone "." is left as it is.
@@ -175,18 +172,18 @@ namespace FolderExplorer
                 ext = ext.Substring(1);
             }
 
-            using (var appCommand = Registry.ClassesRoot.OpenSubKey("." + ext, false))
+            using (var extensionKey = Registry.ClassesRoot.OpenSubKey("." + ext, false))
             {
-                if (appCommand != null)
+                if (extensionKey != null)
                 {
                     // A subkey containing a dot is read as a ProgID under HKCR. Its default value
                     // becomes the description.
-                    foreach (var key in appCommand.GetSubKeyNames())
+                    foreach (var key in extensionKey.GetSubKeyNames())
                     {
                         if (key.Contains("."))
                         {
-                            ss = ReadDefaultValue(key)!;
-                            if (!string.IsNullOrEmpty(ss))
+                            result = ReadDefaultValue(key)!;
+                            if (!string.IsNullOrEmpty(result))
                             {
                                 break;
                             }
@@ -196,11 +193,11 @@ namespace FolderExplorer
                     // When OpenWithProgids has values, the first one that has a description
                     // replaces any description found above. When it exists with no values, the
                     // method returns "" without the later fallbacks.
-                    using (var appCommand1 = appCommand.OpenSubKey("OpenWithProgids"))
+                    using (var progIdsKey = extensionKey.OpenSubKey("OpenWithProgids"))
                     {
-                        if (appCommand1 != null)
+                        if (progIdsKey != null)
                         {
-                            var appNameArray = appCommand1.GetValueNames();
+                            var appNameArray = progIdsKey.GetValueNames();
                             if ((appNameArray == null) || (appNameArray.Length == 0))
                             {
                                 return ("");
@@ -211,7 +208,7 @@ namespace FolderExplorer
                                 var description = ReadDefaultValue(name);
                                 if (!string.IsNullOrEmpty(description))
                                 {
-                                    ss = description;
+                                    result = description;
                                     break;
                                 }
                             }
@@ -221,18 +218,18 @@ namespace FolderExplorer
                 }
             }
 
-            if (string.IsNullOrEmpty(ss))
+            if (string.IsNullOrEmpty(result))
             {
-                ss = ReadDefaultValue(ext + "file")!;
+                result = ReadDefaultValue(ext + "file")!;
             }
 
             // Last resort when the registry has nothing, e.g. "xyz" gives "xyz file".
-            if (string.IsNullOrEmpty(ss))
+            if (string.IsNullOrEmpty(result))
             {
-                ss = ext + " file";
+                result = ext + " file";
             }
 
-            return ss;
+            return result;
         }
     }
 }

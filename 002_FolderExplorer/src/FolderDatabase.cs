@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SqlTypes;
 using System.Linq;
-using System.Net.WebSockets;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using Shared.Core;
 using Shared.Data.SQLite;
 using ClosedXML.Excel;
 using FolderExplorer.Properties;
-using System.Windows.Documents;
 using Shared.WPF;
 
 namespace FolderExplorer
@@ -523,7 +521,7 @@ namespace FolderExplorer
                          FileListByLastAccessDateCollection.Count() + FileListByTypeCollection.Count();
 
             List<long> first = new List<long>();
-            int readed, next;
+            int rowsRead, next;
 
             statusevent?.Invoke(this, new FolderEventArgs(Properties.Resources.LogLoadFolders));
 
@@ -533,7 +531,7 @@ namespace FolderExplorer
             do
             {
                 folders.Clear();
-                readed = FolderCollection.CopyTo(folders, next, ReadCount);
+                rowsRead = FolderCollection.CopyTo(folders, next, ReadCount);
                 foreach (var item in folders)
                 {
                     var node = new FolderNode(item)
@@ -563,7 +561,7 @@ namespace FolderExplorer
                     }
                 }
                 ++next;
-            } while (readed == ReadCount);
+            } while (rowsRead == ReadCount);
             FolderIndex = next;
 
             next = 0;
@@ -603,7 +601,7 @@ namespace FolderExplorer
             do
             {
                 files.Clear();
-                readed = FileCollection.CopyTo(files, next, ReadCount);
+                rowsRead = FileCollection.CopyTo(files, next, ReadCount);
                 foreach (var item in files)
                 {
                     item.Folder = nodeIndexList[item.FolderID];
@@ -614,7 +612,7 @@ namespace FolderExplorer
                     RaisePropertyProgress(1);
                 }
                 ++next;
-            } while (readed == ReadCount);
+            } while (rowsRead == ReadCount);
             FileIndex = next;
 
             statusevent?.Invoke(this, new FolderEventArgs(Properties.Resources.LogLoadErrorFileData));
@@ -622,7 +620,7 @@ namespace FolderExplorer
             do
             {
                 errors.Clear();
-                readed = ErrorFileCollection.CopyTo(errors, next, ReadCount);
+                rowsRead = ErrorFileCollection.CopyTo(errors, next, ReadCount);
                 foreach (var item in errors)
                 {
                     nodeIndexList[item.FolderID].AddErrorFile(item, false);
@@ -632,7 +630,7 @@ namespace FolderExplorer
                     RaisePropertyProgress(1);
                 }
                 ++next;
-            } while (readed == ReadCount);
+            } while (rowsRead == ReadCount);
             ErrorFileIndex = next;
 
             statusevent?.Invoke(this, new FolderEventArgs(Properties.Resources.LogLoadCreationData));
@@ -640,7 +638,7 @@ namespace FolderExplorer
             do
             {
                 filesbycreation.Clear();
-                readed = FileListByCreationDateCollection.CopyTo(filesbycreation, next, ReadCount);
+                rowsRead = FileListByCreationDateCollection.CopyTo(filesbycreation, next, ReadCount);
                 foreach (var item in filesbycreation)
                 {
                     // The date is the key, so two rows with the same date for one folder cause Add
@@ -651,7 +649,7 @@ namespace FolderExplorer
                     RaisePropertyProgress(1);
                 }
                 ++next;
-            } while (readed == ReadCount);
+            } while (rowsRead == ReadCount);
             CreationDateIndex = next;
 
             statusevent?.Invoke(this, new FolderEventArgs(Properties.Resources.LogLoadLastAccessData));
@@ -660,7 +658,7 @@ namespace FolderExplorer
             do
             {
                 filesbylastaccess.Clear();
-                readed = FileListByLastAccessDateCollection.CopyTo(filesbylastaccess, next, ReadCount);
+                rowsRead = FileListByLastAccessDateCollection.CopyTo(filesbylastaccess, next, ReadCount);
                 foreach (var item in filesbylastaccess)
                 {
                     nodeIndexList[item.FolderID].FilesByLastAccess.Add(item.LastAccessTime.ToDateLong(), item);
@@ -669,7 +667,7 @@ namespace FolderExplorer
                     RaisePropertyProgress(1);
                 }
                 ++next;
-            } while (readed == ReadCount);
+            } while (rowsRead == ReadCount);
             LastAccessDateIndex = next;
 
             statusevent?.Invoke(this, new FolderEventArgs(Properties.Resources.LogLoadLastWriteData));
@@ -677,7 +675,7 @@ namespace FolderExplorer
             do
             {
                 filesbylastwrite.Clear();
-                readed = FileListByLastWriteDateCollection.CopyTo(filesbylastwrite, next, ReadCount);
+                rowsRead = FileListByLastWriteDateCollection.CopyTo(filesbylastwrite, next, ReadCount);
                 foreach (var item in filesbylastwrite)
                 {
                     nodeIndexList[item.FolderID].FilesByLastWrite.Add(item.LastWriteTime.ToDateLong(), item);
@@ -686,7 +684,7 @@ namespace FolderExplorer
                     RaisePropertyProgress(1);
                 }
                 ++next;
-            } while (readed == ReadCount);
+            } while (rowsRead == ReadCount);
             LastWriteDateIndex = next;
 
             statusevent?.Invoke(this, new FolderEventArgs(Properties.Resources.LogLoadFileTypeData));
@@ -695,7 +693,7 @@ namespace FolderExplorer
             do
             {
                 filebytype.Clear();
-                readed = FileListByTypeCollection.CopyTo(filebytype, next, ReadCount);
+                rowsRead = FileListByTypeCollection.CopyTo(filebytype, next, ReadCount);
                 foreach (var item in filebytype)
                 {
                     // Extensions are compared ordinally, so "TXT" and "txt" are separate keys, and
@@ -706,7 +704,7 @@ namespace FolderExplorer
                     RaisePropertyProgress(1);
                 }
                 ++next;
-            } while (readed == ReadCount);
+            } while (rowsRead == ReadCount);
             FileTypeIndex = next;
 
             // Roots are published to the caller's collection last, only after the whole tree is

@@ -162,7 +162,7 @@ namespace FolderExplorer
 
             // ツールバー初期化
 
-            Uri ImageFileOpen    = new Uri("pack://application:,,,/Resources/Icons/media_play.png", UriKind.Absolute);
+            Uri ImageFileParse    = new Uri("pack://application:,,,/Resources/Icons/media_play.png", UriKind.Absolute);
             Uri ImageFileUpdate  = new Uri("pack://application:,,,/Resources/Icons/refresh.png", UriKind.Absolute);
             Uri ImageFileClear   = new Uri("pack://application:,,,/Resources/Icons/erase.png", UriKind.Absolute);
             Uri ImageFileCancel  = new Uri("pack://application:,,,/Resources/Icons/media_stop.png", UriKind.Absolute);
@@ -177,8 +177,8 @@ namespace FolderExplorer
             // Toolbar titles are read from resources only after the UI culture was set to match
             // the regional culture just above, so the text follows the user's regional settings
             // rather than the display language.
-            toolbarItemOpen  = CreateToolbarItem(ImageFileOpen, Properties.Resources.Parse, null, ToolbarCommand.Parse, null, null);
-            listToolbar.Add(toolbarItemOpen);
+            toolbarItemParse = CreateToolbarItem(ImageFileParse, Properties.Resources.Parse, null, ToolbarCommand.Parse, null, null);
+            listToolbar.Add(toolbarItemParse);
 
             toolbarItemUpdate = CreateToolbarItem(ImageFileUpdate, Properties.Resources.Update, null, ToolbarCommand.Update, null, null);
             listToolbar.Add(toolbarItemUpdate);
@@ -220,7 +220,7 @@ namespace FolderExplorer
             // ログタブ初期化
 
             collectionStatusTab = new ObservableCollection<TabItem>();
-            tabControllStatus.ItemsSource = collectionStatusTab;
+            tabControlStatus.ItemsSource = collectionStatusTab;
 
             tabLog = new TabItem();
             tabLog.Header = Properties.Resources.Log;
@@ -245,16 +245,16 @@ namespace FolderExplorer
 
             // 右クリックメニュー初期化
 
-            InitializeListConextMenu(listBoxLog, ControlType.Log);
-            InitializeListConextMenu(dataGridFiles, ControlType.FileList);
-            InitializeListConextMenu(dataGridFolders, ControlType.FolderList);
-            InitializeListConextMenu(treeView, ControlType.FolderTree);
+            InitializeListContextMenu(listBoxLog, ControlType.Log);
+            InitializeListContextMenu(dataGridFiles, ControlType.FileList);
+            InitializeListContextMenu(dataGridFolders, ControlType.FolderList);
+            InitializeListContextMenu(treeView, ControlType.FolderTree);
 
-            InitializeListConextMenu(dataGridErrorFiles, ControlType.ErrorList);
-            InitializeListConextMenu(dataGridLastWrite, ControlType.LastWriteDateList);
-            InitializeListConextMenu(dataGridCreation, ControlType.CreateDateList);
-            InitializeListConextMenu(dataGridLastAccess, ControlType.LastAccessDateList);
-            InitializeListConextMenu(dataGridFileTypes, ControlType.FileTypeList);
+            InitializeListContextMenu(dataGridErrorFiles, ControlType.ErrorList);
+            InitializeListContextMenu(dataGridLastWrite, ControlType.LastWriteDateList);
+            InitializeListContextMenu(dataGridCreation, ControlType.CreateDateList);
+            InitializeListContextMenu(dataGridLastAccess, ControlType.LastAccessDateList);
+            InitializeListContextMenu(dataGridFileTypes, ControlType.FileTypeList);
 
             // 検索ログ
 
@@ -591,7 +591,7 @@ namespace FolderExplorer
 
             result.DataGrid.ItemsSource = result.ResultList;
 
-            InitializeListConextMenu(result.DataGrid, ControlType.SearchResult);
+            InitializeListContextMenu(result.DataGrid, ControlType.SearchResult);
 
             Grid g = new Grid();
 
@@ -1172,7 +1172,7 @@ namespace FolderExplorer
         /// entries. Copy, cut and delete of files are added only for the file list and search
         /// results. Update is added only for the tree.
         /// </summary>
-        private void InitializeListConextMenu(Control control, ControlType controltype)
+        private void InitializeListContextMenu(Control control, ControlType controltype)
         {
             ContextMenu contextMenu = new ContextMenu();
             ContextMenuTag menucontrol = new ContextMenuTag();
@@ -1265,18 +1265,17 @@ namespace FolderExplorer
         /// </summary>
         private void UpdateStatusBarLabel()
         {
-            long total = 0;
-            long totaldir = 0;
+            long totalFolders = 0;
+            long totalFiles = 0;
             long totalsize = 0;
 
             // Calculating the totals.
             foreach (var node in RootFolderNode)
             {
-                // total sums folder counts and totaldir sums file counts, matching the labels they
-                // are printed under. With "#,0", 1234567 is shown as 1,234,567, using the current
-                // culture's group separator.
-                total += node.FolderFolderCount;
-                totaldir += node.FolderFileCount;
+                // With "#,0", 1234567 is shown as 1,234,567, using the current culture's group
+                // separator.
+                totalFolders += node.FolderFolderCount;
+                totalFiles += node.FolderFileCount;
                 totalsize += node.FolderSize;
             }
 
@@ -1292,8 +1291,8 @@ namespace FolderExplorer
             else
             {
                 statusLabelStatus.Text = ($"{Properties.Resources.statusFolderCount} : " +
-                    $"{total:#,0} / {Properties.Resources.TotalFileCount} : " +
-                    $"{totaldir:#,0} / {Properties.Resources.statusTotalFileSize} : " +
+                    $"{totalFolders:#,0} / {Properties.Resources.TotalFileCount} : " +
+                    $"{totalFiles:#,0} / {Properties.Resources.statusTotalFileSize} : " +
                     $"{totalsize:#,0}");
             }
         }
@@ -1573,7 +1572,7 @@ namespace FolderExplorer
                     SaveDatabase(DataFileName);
                     break;
 
-                case "SaveDabaseAs":
+                case "SaveDatabaseAs":
                     SaveDatabase(null);
                     break;
 

@@ -8,11 +8,11 @@ namespace System
         /// <summary>
         /// DateTimeをDateTimeString文字列に変換する
         /// </summary>
-        /// <param name="dto">値</param>
+        /// <param name="dt">値</param>
         /// <returns>変換した文字列（文字列のDateTimeは、2024/12/06 13:25:10や、"2024/12/06 14:09:40 +09:00"のように"/"や":"の区切り文字記号を使用しません）</returns>
-        public static string ToDateTimeString(this DateTime dto)
+        public static string ToDateTimeString(this DateTime dt)
         {
-            return $"{dto.Ticks}";
+            return $"{dt.Ticks}";
         }
         /// <summary>
         /// DateTimeString文字列をDateTimeに変換する

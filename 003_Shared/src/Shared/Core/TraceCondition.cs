@@ -37,19 +37,19 @@ namespace Shared.Core
         public static void TraceWriteLineIf(TraceFlags flags, string message)
         {
 
-            var calleMethod = new StackFrame(1)?.GetMethod();
-            var calleMethodName = calleMethod?.Name;
-            if (calleMethod == null) { return; }
-            var calleClassName = calleMethod.DeclaringType?.Name;
+            var callerMethod = new StackFrame(1)?.GetMethod();
+            var callerMethodName = callerMethod?.Name;
+            if (callerMethod == null) { return; }
+            var callerClassName = callerMethod.DeclaringType?.Name;
         }
         [Conditional("DEBUG")]
         public static void TraceWriteLineIf(TraceFlags flags)
         {
 
-            var calleMethod = new StackFrame(1).GetMethod();
-            var calleMethodName = calleMethod?.Name;
-            if (calleMethod == null) { return; }
-            var calleClassName = calleMethod.DeclaringType?.Name;
+            var callerMethod = new StackFrame(1).GetMethod();
+            var callerMethodName = callerMethod?.Name;
+            if (callerMethod == null) { return; }
+            var callerClassName = callerMethod.DeclaringType?.Name;
         }
 
         /// <summary>

@@ -12,12 +12,12 @@ using System.Text.RegularExpressions;
 namespace System.Extension
 {
     /// <summary>
-    /// 拡張メソッドで、"List<T>"の列どリのT構造体をCVSの文字列に変換する
+    /// 拡張メソッドで、"List<T>"の列どリのT構造体をCSVの文字列に変換する
     /// </summary>
     public static class ListExtensionCsv
     {
         /// <summary>
-        /// ”List<T>”のT構造体をCVS形式のデータに変換しstreamに書き込みます。
+        /// ”List<T>”のT構造体をCSV形式のデータに変換しstreamに書き込みます。
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <param name="items"></param>
@@ -33,7 +33,7 @@ namespace System.Extension
             }
 
             StreamWriter sw = new StreamWriter(stream, encoding);
-            bool addCommnFlag = true;
+            bool isFirstColumn = true;
 
             var props = typeof(T).GetProperties().Where(n =>
                 n.PropertyType == typeof(string) ||
@@ -52,24 +52,24 @@ namespace System.Extension
                 foreach (var prop in props)
                 {
                     string name;
-                    var annoColumn = Attribute.GetCustomAttribute(prop, typeof(ColumnAttribute)) as ColumnAttribute;
-                    if ((annoColumn != null) && (!string.IsNullOrEmpty(annoColumn?.Name)))
+                    var columnAttribute = Attribute.GetCustomAttribute(prop, typeof(ColumnAttribute)) as ColumnAttribute;
+                    if ((columnAttribute != null) && (!string.IsNullOrEmpty(columnAttribute?.Name)))
                     {
-                        name = annoColumn.Name;
+                        name = columnAttribute.Name;
                     }
                     else
                     {
                         name = prop.Name;
                     }
 
-                    if (!addCommnFlag)
+                    if (!isFirstColumn)
                     {
                         sw.Write(",");
                     }
                     else
                     {
 
-                        addCommnFlag = false;
+                        isFirstColumn = false;
                     }
                     sw.Write($"{name}");
                 }
@@ -78,20 +78,20 @@ namespace System.Extension
             }
 
 
-            addCommnFlag = true;
+            isFirstColumn = true;
             foreach (var item in items)
             {
-                addCommnFlag = true;
+                isFirstColumn = true;
                 foreach (var prop in props)
                 {
-                    if (!addCommnFlag)
+                    if (!isFirstColumn)
                     {
                         sw.Write(",");
                     }
                     else
                     {
 
-                        addCommnFlag = false;
+                        isFirstColumn = false;
                     }
                     var v = prop.GetValue(item);
 
@@ -141,7 +141,7 @@ namespace System.Extension
         }
 
         /// <summary>
-        ///CVS形式のデータから"List<T>"のデーターを返す
+        ///CSV形式のデータから"List<T>"のデーターを返す
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <param name="stream"></param>
@@ -260,7 +260,7 @@ namespace System.Extension
         }
 
         /// <summary>
-        ///CVS形式のデータから"List<T>"のデーターを返す
+        ///CSV形式のデータから"List<T>"のデーターを返す
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <param name="source"></param>

@@ -28,7 +28,7 @@ namespace System.Extension
                 );
 
             // コピー先の全メンバーの取得
-            var tMembers = toObject.GetType().GetMembers(
+            var toMembers = toObject.GetType().GetMembers(
                 System.Reflection.BindingFlags.NonPublic |
                 System.Reflection.BindingFlags.Public |
                 System.Reflection.BindingFlags.Instance
@@ -37,14 +37,14 @@ namespace System.Extension
             // プロパティのコピー
             foreach (var fromMember in fromMembers.Where(f => f.MemberType == MemberTypes.Property))
             {
-                foreach (var tMember in tMembers.Where(f => f.MemberType == MemberTypes.Property))
+                foreach (var toMember in toMembers.Where(f => f.MemberType == MemberTypes.Property))
                 {
-                    if ((fromMember.Name == tMember.Name) &&
+                    if ((fromMember.Name == toMember.Name) &&
                          (((System.Reflection.PropertyInfo)fromMember).PropertyType.BaseType
-                            == ((System.Reflection.PropertyInfo)tMember).PropertyType.BaseType) &&
-                        toObject.GetType().GetProperty(tMember.Name)?.CanWrite == true &&
+                            == ((System.Reflection.PropertyInfo)toMember).PropertyType.BaseType) &&
+                        toObject.GetType().GetProperty(toMember.Name)?.CanWrite == true &&
                         fromObject.GetType().GetProperty(fromMember.Name) != null)
-                        toObject.GetType().GetProperty(tMember.Name).SetValue(toObject,
+                        toObject.GetType().GetProperty(toMember.Name).SetValue(toObject,
                             fromObject.GetType().GetProperty(fromMember.Name).GetValue(fromObject));
                 }
             }
@@ -53,12 +53,12 @@ namespace System.Extension
             foreach (var fromMember in fromMembers.Where(f => f.MemberType == MemberTypes.Field))
             {
 
-                foreach (var tMember in tMembers.Where(f => f.MemberType == MemberTypes.Field))
+                foreach (var toMember in toMembers.Where(f => f.MemberType == MemberTypes.Field))
                 {
-                    if ((fromMember.Name == tMember.Name) && (fromMember.GetType().Name == tMember.GetType().Name)
-                        && toObject.GetType().GetField(tMember.Name) != null &&
+                    if ((fromMember.Name == toMember.Name) && (fromMember.GetType().Name == toMember.GetType().Name)
+                        && toObject.GetType().GetField(toMember.Name) != null &&
                         fromObject.GetType().GetField(fromMember.Name) != null)
-                        toObject.GetType().GetField(tMember.Name).SetValue(toObject,
+                        toObject.GetType().GetField(toMember.Name).SetValue(toObject,
                             fromObject.GetType().GetField(fromMember.Name).GetValue(fromObject));
                 }
             }

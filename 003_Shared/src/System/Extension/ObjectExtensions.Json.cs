@@ -68,9 +68,9 @@ namespace System.Extension
         /// <summary>
         /// JSONファイルから読み込んで、オブジェクトに変換（ファイルが存在しなければnull）
         /// </summary>
-        /// <param name="strobject">JSONファイル名</param>
+        /// <param name="file">JSONファイル名</param>
         /// <returns> オブジェクト</returns>
-        public static object? Load(string strobject)
+        public static object? Load(string file)
         {
             var settings = new JsonSerializerSettings
             {
@@ -78,13 +78,13 @@ namespace System.Extension
                 SerializationBinder = new ProgramTypesBinder()
             };
 
-            if (File.Exists(strobject))
+            if (File.Exists(file))
             {
-                var stream = new StreamReader(strobject, Encoding.Unicode);
-                strobject = stream.ReadToEnd();
+                var stream = new StreamReader(file, Encoding.Unicode);
+                var json = stream.ReadToEnd();
                 stream.Close();
                 stream.Dispose();
-                return JsonConvert.DeserializeObject(strobject, settings);
+                return JsonConvert.DeserializeObject(json, settings);
             }
             return null;
         }
@@ -106,7 +106,7 @@ namespace System.Extension
         /// </summary>
         /// <typeparam name="T">変更先構造体</typeparam>
         /// <param name="obj">拡張対象のオブジェクト</param>
-        /// <param name="filename">ファイル名（extention xlmx or xls）</param>
+        /// <param name="filename">ファイル名（extension xlsx or xls）</param>
         /// <param name="sheet">シート名：null or blank の場合は先頭のシート</param>
         /// <param name="memberPairT">メンバーペア</param>
         /// <returns>変換した List < T > 構造体</returns>

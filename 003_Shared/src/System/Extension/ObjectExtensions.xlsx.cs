@@ -19,7 +19,7 @@ namespace System.Extension
         /// </summary>
         /// <typeparam name="T">変更先構造体</typeparam>
         /// <param name="obj">拡張対象のオブジェクト</param>
-        /// <param name="filename">ファイル名（extention xlmx or xls）</param>
+        /// <param name="filename">ファイル名（extension xlsx or xls）</param>
         /// <param name="sheet">セル名："Sheet1" or "Sheet2", ...。null or blank の場合は"Sheet1"</param>
         /// <param name="memberPairT">メンバーペア "foo","bar"</param>
         /// <returns>変換した List < T > 構造体</returns>

@@ -42,8 +42,7 @@ namespace Shared.Data
             dateTimeValue = new DateTime();
             if (value is DateTime)
             {
-                DateTime dateTimeValue2 = (DateTime)value;
-                dateTimeValue = dateTimeValue2;
+                dateTimeValue = (DateTime)value;
 
                 return true;
             }

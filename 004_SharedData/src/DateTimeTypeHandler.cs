@@ -44,8 +44,7 @@ namespace Shared.Data
             dateTimeValue = new DateTime();
             if (value is DateTime)
             {
-                DateTime dateTimeValue2 = (DateTime)value;
-                dateTimeValue = dateTimeValue2;
+                dateTimeValue = (DateTime)value;
 
                 return true;
             }
@@ -55,21 +54,21 @@ namespace Shared.Data
             {               
                 try
                 {
-                    string us;
-                    string qs;
+                    string wholePart;
+                    string fractionPart;
                     if (txt.Contains('.'))
                     {
-                        us = txt.Substring(0, txt.IndexOf('.'));
-                        qs = txt.Substring(txt.IndexOf('.'));
+                        wholePart = txt.Substring(0, txt.IndexOf('.'));
+                        fractionPart = txt.Substring(txt.IndexOf('.'));
                     }
                     else
                     {
-                        us = txt;
-                        qs = "0";
+                        wholePart = txt;
+                        fractionPart = "0";
                     }
 
-                    dateTimeValue = DateTime.Parse(us, CultureInfo.InvariantCulture);
-                    dateTimeValue = dateTimeValue.AddTicks((long)Math.Round(double.Parse(qs, CultureInfo.InvariantCulture) * TimeSpan.TicksPerSecond));
+                    dateTimeValue = DateTime.Parse(wholePart, CultureInfo.InvariantCulture);
+                    dateTimeValue = dateTimeValue.AddTicks((long)Math.Round(double.Parse(fractionPart, CultureInfo.InvariantCulture) * TimeSpan.TicksPerSecond));
                     return true;
                 }
                 catch

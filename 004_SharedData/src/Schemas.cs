@@ -63,14 +63,13 @@ namespace Shared.Data
         public static TableSchema GetSchema(Type type)
         {
             TableSchema _schema;
-            MemberInfo[] mis = null;
-            var r = schemas.TryGetValue(type.FullName, out _schema);
-            if (r)
+            MemberInfo[] members = null;
+            if (schemas.TryGetValue(type.FullName, out _schema))
             {
                 return _schema;
             }
             _schema = new TableSchema();
-            mis = type.GetMembers(
+            members = type.GetMembers(
                 BindingFlags.Public |
                 BindingFlags.NonPublic |
                 BindingFlags.Instance);
@@ -87,7 +86,7 @@ namespace Shared.Data
             }
             
             // get types
-            foreach (PropertyInfo m in mis.Where(f => f.MemberType == MemberTypes.Property))
+            foreach (PropertyInfo m in members.Where(f => f.MemberType == MemberTypes.Property))
             {
                 ColumnAttribute att = m.GetCustomAttribute(typeof(ColumnAttribute)) as ColumnAttribute;
                 DescriptionAttribute des = m.GetCustomAttribute(typeof(DescriptionAttribute)) as DescriptionAttribute;
@@ -114,8 +113,7 @@ namespace Shared.Data
         public static ColumnSchema GetPrimaryKey(Type type)
         {
             ColumnSchema col = null;
-            var r = primaries.TryGetValue(type.FullName, out col);
-            if (r)
+            if (primaries.TryGetValue(type.FullName, out col))
             {
                 return col;
             }
@@ -133,18 +131,18 @@ namespace Shared.Data
 
         public static string BuildCreateTableQuery(Type type, Shared.Data.DbType db, string tablename = null)
         {
-            StringBuilder _stb = new StringBuilder();
+            StringBuilder query = new StringBuilder();
             TableSchema schema = SqlHelper.GetSchema(type);
             
             bool IsFirstKey =true;
-            _stb.Append(string.Format("CREATE TABLE {0} (", schema.Table.Name));
+            query.Append(string.Format("CREATE TABLE {0} (", schema.Table.Name));
             foreach (ColumnSchema col in schema.Columns)
             {
                 if (col?.Column != null)
                 {
                     if (!IsFirstKey)
                     {
-                        _stb.Append(",");
+                        query.Append(",");
                     }
                     else
                     {
@@ -152,112 +150,110 @@ namespace Shared.Data
                     }
                     if (col.Column.IsPrimaryKey)
                     {
-                        _stb.Append(string.Format("{0} {1} PRIMARY KEY", col.Column.Name, col.Column.Schema(db)));
+                        query.Append(string.Format("{0} {1} PRIMARY KEY", col.Column.Name, col.Column.Schema(db)));
                         if (col.Column.DataType == typeof(int))
                         {
-                            _stb.Append(" AUTOINCREMENT");
+                            query.Append(" AUTOINCREMENT");
                         }
 
                     }
                     else
                     {
-                        _stb.Append(string.Format("{0} {1} ", col.Column.Name, col.Column.Schema(db)));
+                        query.Append(string.Format("{0} {1} ", col.Column.Name, col.Column.Schema(db)));
                     }
                     if (!col.Column.IsPrimaryKey)
                     {
                         if (col.Column.CanBeNull)
                         {
-                            _stb.Append(" NULL");
+                            query.Append(" NULL");
                         }
                         else
                         {
-                            _stb.Append(" NOT NULL");
+                            query.Append(" NOT NULL");
                         }
                     }
                     
                 }
             }
-            _stb.Append(")");
-            return _stb.ToString();
+            query.Append(")");
+            return query.ToString();
         }
 
         public static string BuildDropTableQuery(Type type)
         {
-            StringBuilder _stb = new StringBuilder();
+            StringBuilder query = new StringBuilder();
             TableSchema schema = SqlHelper.GetSchema(type);
 
-            _stb.Append(string.Format("DROP TABLE {0} ", schema.Table.Name));
-            return _stb.ToString();
+            query.Append(string.Format("DROP TABLE {0} ", schema.Table.Name));
+            return query.ToString();
         }
 
         public static string BuildCreateIndexQuery(Type type)
         {
-            StringBuilder _stb = new StringBuilder();
+            StringBuilder query = new StringBuilder();
             TableSchema schema = SqlHelper.GetSchema(type);
             
             foreach (ColumnSchema col in schema.Columns)
             {
                 if (col?.Index != null)
                 {
-                    _stb.Append($"CREATE INDEX {schema.Table.Name}_{col.Index.Name} ON {schema.Table.Name}({col.Column.Name});");
+                    query.Append($"CREATE INDEX {schema.Table.Name}_{col.Index.Name} ON {schema.Table.Name}({col.Column.Name});");
                 }
             }
-            return _stb.ToString();
+            return query.ToString();
 
         }
         public static string BuildInsertQuery(Type type, bool IsBracketOnly = false, object obj = null)
         {
-            StringBuilder _stb = new StringBuilder();
+            StringBuilder query = new StringBuilder();
             TableSchema schema = SqlHelper.GetSchema(type);
 
-            _stb.Append($"INSERT INTO {schema.Table.Name} ");
+            query.Append($"INSERT INTO {schema.Table.Name} ");
             bool IsFirstKey;
             if (!IsBracketOnly)
             {
                 IsFirstKey = true;
-                _stb.Append("(");
+                query.Append("(");
                 foreach (ColumnSchema col in schema.Columns)
                 {
                     if (col?.Column != null && !col.Column.IsPrimaryKey)
                     {
                         if (!IsFirstKey)
                         {
-                            _stb.Append(",");
+                            query.Append(",");
                         }
                         else
                         {
                             IsFirstKey = false;
                         }
-                        _stb.Append($"{col.Column.Name}");
+                        query.Append($"{col.Column.Name}");
                     }
                 }
-                _stb.Append(")");
+                query.Append(")");
             }
             
 
             if (obj == null)
             {
                 IsFirstKey = true;
-                _stb.Append(" VALUES (");
+                query.Append(" VALUES (");
                 foreach (ColumnSchema col in schema.Columns)
                 {
                     if (col?.Column != null && !col.Column.IsPrimaryKey)
                     {
-                        Type t = col.Column.DataType;
-
                         if (!IsFirstKey)
                         {
-                            _stb.Append(",");
+                            query.Append(",");
                         }
                         else
                         {
                             IsFirstKey = false;
                         }
-                        _stb.Append($"@{col.Property.Name}");
+                        query.Append($"@{col.Property.Name}");
 
                     }
                 }
-                _stb.Append(");");
+                query.Append(");");
 
                 
             }
@@ -265,7 +261,7 @@ namespace Shared.Data
             {
                 
                 IsFirstKey = true ;
-                _stb.Append(" VALUES (");
+                query.Append(" VALUES (");
                 foreach (ColumnSchema col in schema.Columns)
                 {
                     if (col?.Column != null && !col.Column.IsPrimaryKey)
@@ -273,7 +269,7 @@ namespace Shared.Data
                         Type t = col.Column.DataType;
                         if (!IsFirstKey)
                         {
-                            _stb.Append(",");
+                            query.Append(",");
                         }
                         else
                         {
@@ -281,35 +277,35 @@ namespace Shared.Data
                         }
                         if (t == typeof(int) || t == typeof(long) || t== typeof(bool))
                         {
-                            _stb.Append($"{col?.Property.GetValue(obj)}");
+                            query.Append($"{col?.Property.GetValue(obj)}");
                         }
                         else
                         {
-                            _stb.Append(col?.Property.GetValue(obj) is object v ? $"'{v.ToString().Replace("'", "''")}'" : "NULL");
+                            query.Append(col?.Property.GetValue(obj) is object v ? $"'{v.ToString().Replace("'", "''")}'" : "NULL");
                         }
 
                     }
                 }
-                _stb.Append(")");
+                query.Append(")");
             }
 
 
                 
 
-            return _stb.ToString();
+            return query.ToString();
         }
         public static string BuildUpdateQuery(Type type, bool IsBracketOnly, bool IsAttachPrimaryCondition, object obj = null)
         {
-            StringBuilder _stb = new StringBuilder();
+            StringBuilder query = new StringBuilder();
             TableSchema schema = SqlHelper.GetSchema(type);
-            ColumnSchema cc = null;
+            ColumnSchema primaryKey = null;
             bool IsFirstKey = true;
-            _stb.Append(@$"UPDATE {schema.Table.Name} SET ");
+            query.Append(@$"UPDATE {schema.Table.Name} SET ");
             foreach (ColumnSchema col in schema.Columns)
             {
                 if (col?.Column != null && col.Column.IsPrimaryKey)
                 {
-                    cc = col;
+                    primaryKey = col;
                     break;
                 }
             }
@@ -320,14 +316,14 @@ namespace Shared.Data
                 {
                     if (col.Column.IsPrimaryKey)
                     {
-                        cc = col;
+                        primaryKey = col;
                     }
                     else
                     {
                         Type t = col.Column.DataType;
                         if (!IsFirstKey)
                         {
-                            _stb.Append(",");
+                            query.Append(",");
                         }
                         else
                         {
@@ -335,7 +331,7 @@ namespace Shared.Data
                         }
                         if (IsBracketOnly)
                         {
-                            _stb.Append($"{col.Column.Name} = @{col.Column.Name} ");
+                            query.Append($"{col.Column.Name} = @{col.Column.Name} ");
                         }
                         else
                         {
@@ -343,11 +339,11 @@ namespace Shared.Data
                             {
                                 if (t == typeof(int) || t == typeof(long) || t == typeof(bool))
                                 {
-                                    _stb.Append($"{col.Column.Name} = {col?.Property.GetValue(obj)}");
+                                    query.Append($"{col.Column.Name} = {col?.Property.GetValue(obj)}");
                                 }
                                 else
                                 {
-                                    _stb.Append($"{col.Column.Name} = " + (col?.Property.GetValue(obj) is object v ? $"'{v.ToString().Replace("'", "''")}'" : "NULL"));
+                                    query.Append($"{col.Column.Name} = " + (col?.Property.GetValue(obj) is object v ? $"'{v.ToString().Replace("'", "''")}'" : "NULL"));
                                 }
                             }
                         }
@@ -357,31 +353,31 @@ namespace Shared.Data
             }
             if (obj != null)
             {
-                if (cc != null)
+                if (primaryKey != null)
                 {
-                    _stb.Append(@$" WHERE {cc.Column.Name} = @{cc.Property.Name}");
+                    query.Append(@$" WHERE {primaryKey.Column.Name} = @{primaryKey.Property.Name}");
                 }
             }
             else
             {
-                if (IsAttachPrimaryCondition && cc != null)
+                if (IsAttachPrimaryCondition && primaryKey != null)
                 {
-                    _stb.Append(@$" WHERE {cc.Column.Name}");
+                    query.Append(@$" WHERE {primaryKey.Column.Name}");
                 }
 
             }
 
-            return _stb.ToString();
+            return query.ToString();
         }
 
         public static string BuildSelectQuery(Type type, bool IsBracket = false, bool isSimpleFilter = false, object obj = null)
         {
-            StringBuilder _stb = new StringBuilder();
+            StringBuilder query = new StringBuilder();
             TableSchema schema = SqlHelper.GetSchema(type);
-            ColumnSchema cc = null;
+            ColumnSchema primaryKey = null;
 
             bool IsFirstKey = true;
-            _stb.Append(@$"SELECT ");
+            query.Append(@$"SELECT ");
 
             if (IsBracket)
             {
@@ -391,16 +387,16 @@ namespace Shared.Data
                     {
                         if (!IsFirstKey)
                         {
-                            _stb.Append(",");
+                            query.Append(",");
                         }
                         else
                         {
                             IsFirstKey = false;
                         }
-                        _stb.Append($"{col.Column.Name}");
+                        query.Append($"{col.Column.Name}");
                         if (col.Column.IsPrimaryKey)
                         {
-                            cc = col;
+                            primaryKey = col;
                         }
                     }
                 }
@@ -411,47 +407,46 @@ namespace Shared.Data
                 {
                     if (col?.Column != null && col.Column.IsPrimaryKey)
                     {
-                        cc = col;
+                        primaryKey = col;
                         break;
                     }
                 }
-                _stb.Append(" * ");
+                query.Append(" * ");
             }
 
-            _stb.Append($@" FROM {schema.Table.Name}");
+            query.Append($@" FROM {schema.Table.Name}");
 
             if (obj != null)
             {
-                if (cc != null)
+                if (primaryKey != null)
                 {
-                    _stb.Append(@$" WHERE {cc.Column.Name} = @{cc.Property.Name}");
+                    query.Append(@$" WHERE {primaryKey.Column.Name} = @{primaryKey.Property.Name}");
                 }
             }
             else
             {
-                if (isSimpleFilter && cc != null)
+                if (isSimpleFilter && primaryKey != null)
                 {
-                    _stb.Append(@$" WHERE {cc.Column.Name}");
+                    query.Append(@$" WHERE {primaryKey.Column.Name}");
                 }
 
             }
 
 
-            return _stb.ToString();
+            return query.ToString();
         }
         public static string BuildMaxPrimaryQuery(Type type, bool IsAttachPrimaryCondition)
         {
             TableSchema schema = SqlHelper.GetSchema(type);
-            ColumnSchema cc = null;
+            ColumnSchema primaryKey = null;
 
             foreach (var col in schema.Columns)
             {
                 if (col?.Column != null)
                 {
-                    Type t = col.Column.DataType;
                     if (col.Column.IsPrimaryKey)
                     {
-                        cc = col;
+                        primaryKey = col;
                     }
                 }
             }
@@ -459,11 +454,11 @@ namespace Shared.Data
 
             if(IsAttachPrimaryCondition)
             {
-                return $@"SELECT MAX({cc.Column.Name}) FROM {schema.Table.Name} WHERE {cc.Column.Name}";
+                return $@"SELECT MAX({primaryKey.Column.Name}) FROM {schema.Table.Name} WHERE {primaryKey.Column.Name}";
             }
             else
             {
-                return $"SELECT MAX({cc.Column.Name}) FROM {schema.Table.Name}";
+                return $"SELECT MAX({primaryKey.Column.Name}) FROM {schema.Table.Name}";
             }
             
             
@@ -472,7 +467,7 @@ namespace Shared.Data
         public static string BuildMinPrimaryQuery(Type type, bool IsAttachPrimaryCondition)
         {
             TableSchema schema = SqlHelper.GetSchema(type);
-            ColumnSchema cc = null;
+            ColumnSchema primaryKey = null;
 
             foreach (var col in schema.Columns)
             {
@@ -480,7 +475,7 @@ namespace Shared.Data
                 {
                     if (col.Column.IsPrimaryKey)
                     {
-                        cc = col;
+                        primaryKey = col;
                     }
                 }
             }
@@ -488,11 +483,11 @@ namespace Shared.Data
 
             if (IsAttachPrimaryCondition)
             {
-                return $@"SELECT MIN({cc.Column.Name}) FROM {schema.Table.Name} WHERE {cc.Column.Name}";
+                return $@"SELECT MIN({primaryKey.Column.Name}) FROM {schema.Table.Name} WHERE {primaryKey.Column.Name}";
             }
             else
             {
-                return $"SELECT MIN({cc.Column.Name}) FROM {schema.Table.Name}";
+                return $"SELECT MIN({primaryKey.Column.Name}) FROM {schema.Table.Name}";
             }
 
 
@@ -509,9 +504,9 @@ namespace Shared.Data
 
         public static string BuildDeleteQuery(Type type, bool IsAttachPrimaryCondition = false, object obj = null)
         {
-            StringBuilder _stb = new StringBuilder();
+            StringBuilder query = new StringBuilder();
             TableSchema schema = SqlHelper.GetSchema(type);
-            ColumnSchema cc = null;
+            ColumnSchema primaryKey = null;
 
             foreach (ColumnSchema col in schema.Columns)
             {
@@ -519,32 +514,32 @@ namespace Shared.Data
                 {
                     if (col.Column.IsPrimaryKey)
                     {
-                        cc = col;
+                        primaryKey = col;
                     }
                 }
             }
 
             
-            _stb.Append($"DELETE FROM {schema.Table.Name}");
+            query.Append($"DELETE FROM {schema.Table.Name}");
 
             if (obj != null)
             {
-                if (cc != null)
+                if (primaryKey != null)
                 {
-                    _stb.Append(@$" WHERE {cc.Column.Name} = @{cc.Property.Name}");
+                    query.Append(@$" WHERE {primaryKey.Column.Name} = @{primaryKey.Property.Name}");
                 }
             }
             else
             {
-                if (IsAttachPrimaryCondition && cc != null)
+                if (IsAttachPrimaryCondition && primaryKey != null)
                 {
-                    _stb.Append(@$" WHERE {cc.Column.Name}");
+                    query.Append(@$" WHERE {primaryKey.Column.Name}");
                 }
 
             }
 
 
-            return _stb.ToString();
+            return query.ToString();
         }
     }
 }

@@ -5,11 +5,11 @@ namespace Shared.Data
     public class VolatilObject
     {
         DateTime dateTimeLast = DateTime.Now;
-        long periodToExpirer;
+        long periodToExpire;
         object _value;
         public VolatilObject(int millisec)
         {
-            this.periodToExpirer = millisec;
+            this.periodToExpire = millisec;
         }
 
         public object Value {
@@ -28,7 +28,7 @@ namespace Shared.Data
         {
             get
             {
-                if(DateTime.Now.Subtract(dateTimeLast).TotalMilliseconds > this.periodToExpirer)
+                if(DateTime.Now.Subtract(dateTimeLast).TotalMilliseconds > this.periodToExpire)
                 {
                     return true;
                 }

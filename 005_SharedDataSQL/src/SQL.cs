@@ -65,7 +65,7 @@ namespace Shared.Data.SQL
             c.ExecuteNonQuery();
         }
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public object ExecuteScaler(string query)
+        public object ExecuteScalar(string query)
         {
             return _SqlConnection.ExecuteScalar(query);
         }

@@ -21,13 +21,13 @@ namespace Shared.Data.SQLite
             SqlMapper.AddTypeHandler(new DateTimeOffsetTypeHandler());
             SqlMapper.AddTypeHandler(new GuidTypeHandler());
 
-            var connectionString = new SqliteConnectionStringBuilder
+            var builder = new SqliteConnectionStringBuilder
             {
                 DataSource = datafile,
                 Pooling = true,
             };
 
-            this.ConnectionString = connectionString.ToString();
+            this.ConnectionString = builder.ToString();
 
             _sqliteConnection = new SqliteConnection(ConnectionString);
             _sqliteConnection.Open();
@@ -62,8 +62,7 @@ namespace Shared.Data.SQLite
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public IEnumerable<T> Query<T>(string query)
         {
-            var tables = _sqliteConnection.Query<T>(query);
-            return tables;
+            return _sqliteConnection.Query<T>(query);
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
@@ -133,8 +132,7 @@ namespace Shared.Data.SQLite
         public bool IsTableExist(Type type)
         {
             var tableAttribute = (TableAttribute)type.GetCustomAttribute(typeof(TableAttribute));
-            long tables = _sqliteConnection.Query("SELECT name FROM sqlite_master WHERE type = 'table' AND name = @name;", new { name = tableAttribute.Name }).AsList().Count;
-            return tables == 1;
+            return _sqliteConnection.Query("SELECT name FROM sqlite_master WHERE type = 'table' AND name = @name;", new { name = tableAttribute.Name }).AsList().Count == 1;
         }
 
         [MethodImpl(MethodImplOptions.AggressiveInlining)]

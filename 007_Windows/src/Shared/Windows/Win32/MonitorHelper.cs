@@ -2,7 +2,6 @@ using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using System.Security.RightsManagement;
 using System.Threading;
 
 namespace Shared.Windows.Win32

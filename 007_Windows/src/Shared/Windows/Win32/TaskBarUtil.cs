@@ -248,7 +248,6 @@ namespace Shared.Windows.Win32
 
         private static bool IsWindowCloaked(IntPtr hWnd)
         {
-            int DWMWA_CLOAKED = 14;
             int isCloaked;
             int result = DwmGetWindowAttribute(hWnd, DWMWA_CLOAKED, out isCloaked, sizeof(int));
             return result == 0 && isCloaked != 0; // If result == 0 and isCloaked != 0, window is cloaked
@@ -440,22 +439,21 @@ namespace Shared.Windows.Win32
         public int GetIntersectMonitorIndex(User32.Rect rc)
         {
 
-            int result = 0;
+            int index = 0;
 
             //  Determine which monitor the area belongs to
 
             List<RectIntersect> intersects = new List<RectIntersect>();
 
-            result = 0;
-            while (result < monitorHelper.Monitors.Count)
+            while (index < monitorHelper.Monitors.Count)
             {
                 intersects.Add(new RectIntersect()
                 {
-                    Index = result,
-                    Space = GetIntersectSize(rc, monitorHelper.Monitors[result].MonitorInfo.rcWork)
+                    Index = index,
+                    Space = GetIntersectSize(rc, monitorHelper.Monitors[index].MonitorInfo.rcWork)
                 }
                 );
-                result++;
+                index++;
             }
             return intersects.MaxBy(k => k.Space).Index;
 

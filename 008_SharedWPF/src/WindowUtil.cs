@@ -107,7 +107,7 @@ namespace Shared.WPF
         }
         public static int GetMonitorIndex(User32.Rect rc)
         {
-            var index_n = 0;
+            var index = 0;
             foreach (var item in _monitorInfos)
             {
                 // The first monitor that holds the whole rectangle is the one.
@@ -116,15 +116,15 @@ namespace Shared.WPF
                 {
                     break;
                 }
-                index_n++;
+                index++;
             }
-            if (_monitorInfos.Count == index_n)
+            if (_monitorInfos.Count == index)
             {
                 return -1;
             }
             else
             {
-                return index_n;
+                return index;
             }
         }
 
@@ -165,8 +165,8 @@ namespace Shared.WPF
             }
             if (File.Exists(this._propertyFile))
             {
-                string result = File.ReadAllText(_propertyFile);
-                _propertyModel = JsonSerializer.Deserialize<WindowPropertyModel>(result);
+                string json = File.ReadAllText(_propertyFile);
+                _propertyModel = JsonSerializer.Deserialize<WindowPropertyModel>(json);
                 _window.Top = _propertyModel.Top;
                 _window.Left = _propertyModel.Left;
                 _window.Width = _propertyModel.Width;
@@ -288,8 +288,8 @@ namespace Shared.WPF
             // The options file is written only when options were supplied.
             if (_propertyModelEx != null)
             {
-                string result = JsonSerializer.Serialize(_propertyModelEx);
-                File.WriteAllText(_propertyFileEx, result);
+                string json = JsonSerializer.Serialize(_propertyModelEx);
+                File.WriteAllText(_propertyFileEx, json);
             }
         }
 

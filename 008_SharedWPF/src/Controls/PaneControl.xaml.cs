@@ -203,7 +203,7 @@ namespace Shared.WPF.Controls
             set { _toolbarButtonHeight = value; }
         }
 
-        public System.Windows.Controls.Primitives.StatusBar Statubar
+        public System.Windows.Controls.Primitives.StatusBar StatusBar
         {
             get { return statusBar; }
         }

@@ -11,10 +11,9 @@ namespace Shared.WPF.Controls
     /// </summary>
     public partial class ThreePaneControl : UserControl, IPosition
     {
-        private double? WIDTH_CENTER = null;
-        private double? WIDTH_LEFT = null;
+        private double? savedRightSplitterPos = null;
+        private double? savedLeftSplitterPos = null;
         private readonly int WIDTH_MIN_LEFT = 30;
-        private double? widthLeft;
 
         public ThreePaneControl()
         {
@@ -91,32 +90,32 @@ namespace Shared.WPF.Controls
             {
                 // Only the first pre-clamp position is kept, so repeated shrinking does not
                 // overwrite it with already clamped values.
-                if (!WIDTH_CENTER.HasValue)
+                if (!savedRightSplitterPos.HasValue)
                 {
-                    WIDTH_CENTER = RightVerticalSplitterPos;
+                    savedRightSplitterPos = RightVerticalSplitterPos;
                 }
                 this.RightVerticalSplitterPos = this.control.ActualWidth - 10;
             }
-            else if (WIDTH_CENTER.HasValue && WIDTH_CENTER.Value <= this.control.ActualWidth - 10)
+            else if (savedRightSplitterPos.HasValue && savedRightSplitterPos.Value <= this.control.ActualWidth - 10)
             {
-                this.RightVerticalSplitterPos = WIDTH_CENTER.Value;
-                WIDTH_CENTER = null;
+                this.RightVerticalSplitterPos = savedRightSplitterPos.Value;
+                savedRightSplitterPos = null;
             }
             // Runs after the right splitter has been settled, because the left limit is derived
             // from it: the left splitter stays at least WIDTH_MIN_LEFT (30) short of the right
             // one.
             if (this.LeftVerticalSplitterPos > this.RightVerticalSplitterPos - WIDTH_MIN_LEFT)
             {
-                if (!WIDTH_LEFT.HasValue)
+                if (!savedLeftSplitterPos.HasValue)
                 {
-                    WIDTH_LEFT = LeftVerticalSplitterPos;
+                    savedLeftSplitterPos = LeftVerticalSplitterPos;
                 }
                 this.LeftVerticalSplitterPos = this.RightVerticalSplitterPos - WIDTH_MIN_LEFT;
             }
-            else if (WIDTH_LEFT.HasValue && WIDTH_LEFT.Value <= this.RightVerticalSplitterPos - WIDTH_MIN_LEFT)
+            else if (savedLeftSplitterPos.HasValue && savedLeftSplitterPos.Value <= this.RightVerticalSplitterPos - WIDTH_MIN_LEFT)
             {
-                this.LeftVerticalSplitterPos = WIDTH_LEFT.Value;
-                WIDTH_LEFT = null;
+                this.LeftVerticalSplitterPos = savedLeftSplitterPos.Value;
+                savedLeftSplitterPos = null;
             }
 
             // Caps the main first column so that dragging the right splitter cannot push it past

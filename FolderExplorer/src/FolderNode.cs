@@ -542,8 +542,8 @@ namespace FolderExplorer
 				// single Interlocked add per scan instead of one per file.
 				SizeInFolder += totalsize;
 				AddFolderSize(totalsize);
-				// filesOnDisk now holds only the newly found files, so its count is exactly the number
-				// of files added in this pass.
+				// filesOnDisk now holds only the newly found files, so its count is exactly the
+				// number of files added in this pass.
 				AddFolderFileCount(filesOnDisk.Count);
 				RaisePropertyChanged("Files");
 			}

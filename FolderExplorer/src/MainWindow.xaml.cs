@@ -162,7 +162,7 @@ namespace FolderExplorer
 
             // ツールバー初期化
 
-            Uri ImageFileParse    = new Uri("pack://application:,,,/Resources/Icons/media_play.png", UriKind.Absolute);
+            Uri ImageFileParse   = new Uri("pack://application:,,,/Resources/Icons/media_play.png", UriKind.Absolute);
             Uri ImageFileUpdate  = new Uri("pack://application:,,,/Resources/Icons/refresh.png", UriKind.Absolute);
             Uri ImageFileClear   = new Uri("pack://application:,,,/Resources/Icons/erase.png", UriKind.Absolute);
             Uri ImageFileCancel  = new Uri("pack://application:,,,/Resources/Icons/media_stop.png", UriKind.Absolute);
